@@ -49,14 +49,14 @@ namespace System.Data.OleDb
     {
         public override object Invoke(object[] args)
         {
-            if (!(args[0] is string))
-            {
-                return args[0] is DBNull ? args[0] : Convert.ToString(args[0], CultureInfo.CurrentCulture);
-            }
             DateTime date;
-            if (!DateTime.TryParseExact((string)args[0], JetFunctions.StoredDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            if (args[0] is DBNull)
             {
                 return args[0];
+            }
+            if (!DateTime.TryParseExact(args[0] as string, JetFunctions.StoredDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            {
+                return Convert.ToString(args[0], CultureInfo.CurrentCulture);
             }
             return date.TimeOfDay == TimeSpan.Zero ? date.ToShortDateString() : date.ToString(CultureInfo.CurrentCulture);
         }
