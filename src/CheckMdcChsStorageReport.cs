@@ -107,8 +107,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                     (select Name from BaseInfo Where (MdsType='Z' and NodeType='DW' and Code=MdcChsRoom.UnitCode)) as Unit,
                                     (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=MdcChsRoom.ProductionAreaCode)) as ProductionArea                                                     
                                     ,MdcChsRoom.ID,Name,TypeCode,ChsCode,MdcChsRoom.UnitCode,Standards,ProductionAreaCode   ,SumCheck.SumOutCash,SumCheck.SumCount                                    
-                                    FROM MdcChsRoom ,(SELECT ChsMdcID, -sum(OutPrice* [Count]) as SumOutCash ,  -sum([Count]) as SumCount FROM RetailChs where   ConsumptionID like 'P%' and [Count]<>0  and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}')   group by ChsMdcID) as SumCheck where MdcChsRoom.ID= SumCheck.ChsMdcID and IsUnSell=0 order by TypeCode,MdcChsRoom.ID"
-                , start.Date.ToString(), end.Date.ToString())));
+                                    FROM MdcChsRoom ,(SELECT ChsMdcID, -sum(OutPrice* [Count]) as SumOutCash ,  -sum([Count]) as SumCount FROM RetailChs where   ConsumptionID like 'P%' and [Count]<>0  and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}')   group by ChsMdcID) as SumCheck where MdcChsRoom.ID= SumCheck.ChsMdcID and IsUnSell=0 order by TypeCode,MdcChsRoom.ID"
+                , start.Date.ToString(), end.Date.AddDays(1).ToString())));
 
             Complete(75);
             ShowReport();

@@ -104,8 +104,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
               (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=MdcRoom.UnitCode)) as Unit,
               (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=MdcRoom.ProductionFactoryCode)) as ProductionFactory                                                                                                   
                ,MdcRoom.BarCode,Name,TypeCode,ChsCode,MdcRoom.UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,SumCheck.SumCount,SumCheck.SumOutCash                                              
-                FROM MdcRoom ,(SELECT BarCode, -sum(OutPrice* [Count]) as SumOutCash ,  -sum([Count]) as SumCount FROM Retail where   ConsumptionID like 'P%' and [Count]<>0   and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}')  group by BarCode) as SumCheck where SumCheck.BarCode = MdcRoom.BarCode and IsUnSell=0   order by TypeCode,MdcRoom.BarCode"
-                , start.Date.ToString(), end.Date.ToString())));
+                FROM MdcRoom ,(SELECT BarCode, -sum(OutPrice* [Count]) as SumOutCash ,  -sum([Count]) as SumCount FROM Retail where   ConsumptionID like 'P%' and [Count]<>0   and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}')  group by BarCode) as SumCheck where SumCheck.BarCode = MdcRoom.BarCode and IsUnSell=0   order by TypeCode,MdcRoom.BarCode"
+                , start.Date.ToString(), end.Date.AddDays(1).ToString())));
 
 
 

@@ -140,7 +140,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // Grouping by PayDate gives one row per distinct PayDate value; InCome is RealPay
             // minus Cost, for example 120 paid on 90 cost gives 30.
-            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@" SELECT PayDate as [Day], sum(Cost) as DayCost , sum(RealPay) as RealPay  ,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2})  group by PayDate order by PayDate ", dts.Date, dte.Date,str)));
+            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@" SELECT PayDate as [Day], sum(Cost) as DayCost , sum(RealPay) as RealPay  ,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2})  group by PayDate order by PayDate ", dts.Date, dte.Date.AddDays(1),str)));
             Completing_.Invoke(70);
             
             ShowReport();

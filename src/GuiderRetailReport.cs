@@ -133,12 +133,12 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             }
             // Own is total paid minus total cost for each guider. Only the fixed condition text is
             // formatted into the SQL; the dates stay as positional parameters.
-            string strSql = string.Format("select (select Name from UserInfo where ID=Guider) as GuiderName, Guider,sum(RealPay) as Pays,sum(Cost) as Costs, (sum(RealPay) -sum(Cost)) as Own from Consumption,GuideRecord where ID=ConsumptionID  and PayDate>=cdate(?) and   PayDate<=cdate(?) {0} group by Guider"
+            string strSql = string.Format("select (select Name from UserInfo where ID=Guider) as GuiderName, Guider,sum(RealPay) as Pays,sum(Cost) as Costs, (sum(RealPay) -sum(Cost)) as Own from Consumption,GuideRecord where ID=ConsumptionID  and PayDate>=cdate(?) and   PayDate<cdate(?) {0} group by Guider"
                 , strCondition);
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", paramDVStart.Value.ToString()),
-                new OleDbParameter("@EndDate", paramDVEnd.Value.ToString())
+                new OleDbParameter("@EndDate", Convert.ToDateTime(paramDVEnd.Value).AddDays(1).ToString("yyyy-MM-dd"))
             };
 
             _completed(50);
@@ -180,13 +180,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                        GuideRecord.ConsumptionID, 
                                        Consumption.Worker as [Work]
                                 FROM (Consumption RIGHT JOIN (GuideRecord LEFT JOIN Retail ON GuideRecord.ConsumptionID = Retail.ConsumptionID) ON Consumption.ID = GuideRecord.ConsumptionID) LEFT JOIN MdcRoom ON Retail.BarCode = MdcRoom.BarCode
-                                where Retail.RetailDate>=cdate(?) and Retail.RetailDate<=cdate(?) {0} order by Retail.RetailDate ,GuideRecord.ConsumptionID";
+                                where Retail.RetailDate>=cdate(?) and Retail.RetailDate<cdate(?) {0} order by Retail.RetailDate ,GuideRecord.ConsumptionID";
 
             string strSql = string.Format(subHql, strCondition);
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", paramDVStart.Value.ToString()),
-                new OleDbParameter("@EndDate", paramDVEnd.Value.ToString())
+                new OleDbParameter("@EndDate", Convert.ToDateTime(paramDVEnd.Value).AddDays(1).ToString("yyyy-MM-dd"))
             };
             // The viewer's source is the ReportDocument set in Show; the subreport is taken by
             // index 0, so the .rpt file must hold it first.

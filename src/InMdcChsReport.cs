@@ -150,8 +150,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 + "\r\n              (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=ProductionAreaCode)) as ProductionArea,  "
                 + "\r\n              (select Name from BaseInfo Where (MdsType='Z' and NodeType='GY' and Code=SupplyFactoryCode)) as SupplyFactory , "
                 + "\r\n               ChsMdcID,Name,[Count],Standards,InStorageDate,Worker    "
-                                                   +"\r\n                FROM InChsStorageHistory  where ChsMdcID not like '%*'  and InStorageDate >=cdate('{0}') and InStorageDate<=cdate('{1}')",
-                                                   dtp.Value.Date,dtp1.Value.Date)));
+                                                   +"\r\n                FROM InChsStorageHistory  where ChsMdcID not like '%*'  and InStorageDate >=cdate('{0}') and InStorageDate<cdate('{1}')",
+                                                   dtp.Value.Date,dtp1.Value.Date.AddDays(1))));
             
             _EHandler(70);
 

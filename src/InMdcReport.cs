@@ -145,8 +145,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             _EHandler(55); 
         
             // Split-package rows live in the same table with a BarCode ending in '*'. Excluding
-            // them keeps only real purchases. Both bounds are midnight of the chosen days, so
-            // entries timed later on the end day fall outside the range.
+            // them keeps only real purchases. The range ends before the midnight after the end day,
+            // so entries timed later on the end day are in it.
             crtRDoc.SetDataSource(SQLHelper.ExecuteDataTable(string.Format("SELECT"
                 + "(select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=TypeCode)) as Type,"
                 + "\r\n              (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=UnitCode)) as Unit,"
@@ -155,8 +155,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 + "\r\n              (select Name from BaseInfo Where (MdsType='X' and NodeType='JX' and Code=DrugFormCode)) as DrugForm  ,  "
                 + "\r\n              iif( format(EffectiveDate,'YYYY-MM-DD')='1753-01-01','' ,cstr(EffectiveDate)) as EffectiveDate ,              "
                 + "\r\n               BarCode,Name,UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,[Count] ,BatchNumber,Worker ,InStorageDate     "
-                                                   +"\r\n                FROM InStorageHistory  where BarCode not like '%*' and InStorageDate >=cdate('{0}') and InStorageDate<=cdate('{1}')",
-                                                   dtp.Value.Date,dtp1.Value.Date)));
+                                                   +"\r\n                FROM InStorageHistory  where BarCode not like '%*' and InStorageDate >=cdate('{0}') and InStorageDate<cdate('{1}')",
+                                                   dtp.Value.Date,dtp1.Value.Date.AddDays(1))));
             _EHandler(70);
 
             ShowReport();

@@ -145,14 +145,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                               (select Name from BaseInfo Where (MdsType='Z' and NodeType='DW' and Code=MdcChsRoom.UnitCode)) as Unit,
                               (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=MdcChsRoom.ProductionAreaCode)) as ProductionArea                                                     
                                ,MdcChsRoom.ID,Name,TypeCode,ChsCode,MdcChsRoom.UnitCode,Standards,ProductionAreaCode   ,SumSell.ChsMdcID,SumSell.SumCount ,SumSell.Cost ,SumSell.RealPay ,SumSell.RealPay - SumSell.Cost as InCome    ,iif(SumSell.RealPay=0,0,(SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay)  as   InComePer                                      
-                               FROM MdcChsRoom ,(select ChsMdcID, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost, sum(OutPrice*[Count]*Discount/100) as RealPay from RetailChs where ConsumptionID not like 'P%' and RetailDate>=cdate(?) and RetailDate<=cdate(?) and PriceCode=?  group by ChsMdcID) as SumSell
+                               FROM MdcChsRoom ,(select ChsMdcID, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost, sum(OutPrice*[Count]*Discount/100) as RealPay from RetailChs where ConsumptionID not like 'P%' and RetailDate>=cdate(?) and RetailDate<cdate(?) and PriceCode=?  group by ChsMdcID) as SumSell
                             where MdcChsRoom.ID=SumSell.ChsMdcID  order by TypeCode,ID";
             // OleDb binds by position, so these must stay in the same order as the ? marks: start,
             // end, price code.
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", dtStart.Date.ToString()),
-                new OleDbParameter("@EndDate", dtEnd.Date.ToString()),
+                new OleDbParameter("@EndDate", dtEnd.Date.AddDays(1).ToString()),
                 new OleDbParameter("@PriceCode", Convert.ToString(paramDVPriceTypeCode.Value))
             };
             DataTable dt = SQLHelper.ExecuteDataTable(strSql, sqlParams);

@@ -95,8 +95,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             CrystalDecisions.Shared.ParameterDiscreteValue paramStartDate = new CrystalDecisions.Shared.ParameterDiscreteValue();
             //获取起始时间
             DateTime start = ((DateTimePicker)paramGPBControl.Controls["dtpStart"]).Value;
-            // The date string is only the printed range label; the query filters on start.Date and
-            // end.Date separately.
+            // The date string is only the printed range label; the query filters on the dates
+            // separately.
             paramStartDate.Value = start.Date.ToString("yyyy年MM月dd日");
 
             CrystalDecisions.Shared.ParameterDiscreteValue paramEndDate = new CrystalDecisions.Shared.ParameterDiscreteValue();
@@ -127,7 +127,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                    (select Name from BaseInfo Where (MdsType='Z' and NodeType='DW' and Code=MdcChsRoom.UnitCode)) as Unit,
                                    (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=MdcChsRoom.ProductionAreaCode)) as ProductionArea                                                     
                                     ,MdcChsRoom.ID,Name,TypeCode,ChsCode,MdcChsRoom.UnitCode,Standards,ProductionAreaCode   ,SumSell.ChsMdcID,SumSell.SumCount ,SumSell.Cost ,SumSell.RealPay     ,SumSell.RealPay - SumSell.Cost as InCome  ,iif(SumSell.RealPay=0,0, (SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay) as   InComePer                               
-                                   FROM MdcChsRoom ,(select ChsMdcID, sum( Count) as SumCount,  sum(InPrice*[Count]) as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from RetailChs where ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}')   {2}  group by ChsMdcID) as SumSell
+                                   FROM MdcChsRoom ,(select ChsMdcID, sum( Count) as SumCount,  sum(InPrice*[Count]) as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from RetailChs where ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}')   {2}  group by ChsMdcID) as SumSell
                                 where MdcChsRoom.ID=SumSell.ChsMdcID  order by TypeCode,ID";
             // The code "*" means all categories; any other code adds a TypeCode filter, with
             // single quotes doubled so the SQL literal stays intact.
@@ -137,7 +137,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                               (select Name from BaseInfo Where (MdsType='Z' and NodeType='DW' and Code=MdcChsRoom.UnitCode)) as Unit,
                               (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=MdcChsRoom.ProductionAreaCode)) as ProductionArea                                                     
                                ,MdcChsRoom.ID,Name,TypeCode,ChsCode,MdcChsRoom.UnitCode,Standards,ProductionAreaCode   ,SumSell.ChsMdcID,SumSell.SumCount ,SumSell.Cost ,SumSell.RealPay ,SumSell.RealPay - SumSell.Cost as InCome    ,iif(SumSell.RealPay=0,0,(SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay)  as   InComePer                                      
-                               FROM MdcChsRoom ,(select ChsMdcID, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from RetailChs where ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}') {2}  group by ChsMdcID) as SumSell
+                               FROM MdcChsRoom ,(select ChsMdcID, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from RetailChs where ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2}  group by ChsMdcID) as SumSell
                             where MdcChsRoom.ID=SumSell.ChsMdcID  and TypeCode='" + (bind.Code ?? "").Replace("'", "''") + "' order by TypeCode,ID";
             }
             string outstorage="";
@@ -147,9 +147,9 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             {
                 outstorage = " and ConsumptionID not like 'C%'";
             }
-            // start.Date and end.Date are both midnight, so with the <= comparison, records later
-            // on the end day are outside the range when RetailDate holds a time.
-            rptMdcMstSumReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strSql, start.Date, end.Date, outstorage))); 
+            // The range ends before the midnight after the end day, so records timed later on the
+            // end day are in it.
+            rptMdcMstSumReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strSql, start.Date, end.Date.AddDays(1), outstorage))); 
 
 
             Completed(75);

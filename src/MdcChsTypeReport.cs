@@ -135,13 +135,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // Same as the medicine category report, but it joins RetailChs to MdcChsRoom by ID and
             // uses categories of type Z. Pay is price times count times discount over 100,
-            // InComePer is 0 when pay is 0, and DISTINCT collapses identical retail rows before
-            // summing.
+            // InComePer is 0 when pay is 0, and DISTINCT collapses identical retail rows of one batch
+            // before summing.
             cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@"select Name as TypeName,sum(Cost) as Cost,sum(OutPay) as OutPay ,Sum(OutPay-Cost)  as InCome ,TypeCode,iif(sum(OutPay)=0,0, Sum(OutPay-Cost)*100/sum(OutPay)) as InComePer 
-                                          from  (SELECT DISTINCT  RetailChs.ChsMdcID,  RetailChs.RetailDate, MdcChsRoom.TypeCode, RetailChs.ConsumptionID,   BaseInfo.Name,RetailChs.InPrice * RetailChs.COUNT  AS Cost, 
+                                          from  (SELECT DISTINCT  RetailChs.ChsMdcID, RetailChs.InStorageDate, RetailChs.RetailDate, MdcChsRoom.TypeCode, RetailChs.ConsumptionID,   BaseInfo.Name,RetailChs.InPrice * RetailChs.COUNT  AS Cost, 
                                           RetailChs.OutPrice * RetailChs.COUNT * RetailChs.Discount / 100  AS OutPay
                                           FROM((MdcChsRoom LEFT OUTER JOIN   BaseInfo ON (MdcChsRoom.TypeCode = BaseInfo.Code AND  BaseInfo.MdsType = 'Z' AND BaseInfo.NodeType = 'FL')) RIGHT OUTER JOIN
-                                      RetailChs ON MdcChsRoom.ID = RetailChs.ChsMdcID)) as MdcRetailChsView where  ConsumptionID not like 'P%'  and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date, str)));
+                                      RetailChs ON MdcChsRoom.ID = RetailChs.ChsMdcID)) as MdcRetailChsView where  ConsumptionID not like 'P%'  and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date.AddDays(1), str)));
             Completing_.Invoke(75);
 
             ShowReport();

@@ -116,7 +116,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             //设置数据源
             payWayReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@" SELECT     BaseInfo.Name, sum(ConsumptionPay.Pay)  as Payed                                             
                                               FROM ((Consumption RIGHT OUTER JOIN  ConsumptionPay ON   Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN   BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                       where(PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2}  and BaseInfo.NodeType = 'JS'  and ID like '%X%')  group by Name", start.Date, end.Date, outstorage))); 
+                                       where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2}  and BaseInfo.NodeType = 'JS'  and ID like '%X%')  group by Name", start.Date, end.Date.AddDays(1), outstorage))); 
 
 
             Completed(75);

@@ -134,13 +134,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
               (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=MdcRoom.UnitCode)) as Unit,
               (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=MdcRoom.ProductionFactoryCode)) as ProductionFactory                                                                                                   
                ,MdcRoom.BarCode,Name,TypeCode,ChsCode,MdcRoom.UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,SumSell.SumCount,SumSell.Cost,SumSell.RealPay , SumSell.RealPay-SumSell.Cost as InCome  ,iif(SumSell.RealPay=0,0,(SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay )  as   InComePer                                          
-                FROM MdcRoom , (select BarCode, sum( Count) as SumCount,sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%'   and RetailDate>=? and RetailDate<=?  and PriceCode=?  group by BarCode)
+                FROM MdcRoom , (select BarCode, sum( Count) as SumCount,sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%'   and RetailDate>=? and RetailDate<?  and PriceCode=?  group by BarCode)
                 as SumSell   where MdcRoom.BarCode=SumSell.BarCode  order by TypeCode, MdcRoom.BarCode";
             // The order must match the markers: start date, end date, then PriceCode.
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", OleDbType.Date) { Value = dtStartDate.Date },
-                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date },
+                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) },
                 new OleDbParameter("@PriceCode", parameterType.Value)
             };
             DataTable rptDt = SQLHelper.ExecuteDataTable(sql, sqlParams);

@@ -139,7 +139,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                                   (select Name from BaseInfo Where (MdsType='Z' and NodeType='GY' and Code=SupplyFactoryCode)) as SupplyFactory , 
                                                    (select Worker from Consumption  where (ID=RetailChs.ConsumptionID)) as Worker,  
                                                     Name,Standards 
-                                     from RetailChs ,InChsStorageHistory where ConsumptionID like 'Z%' and RetailChs.ChsMdcID=InChsStorageHistory.ChsMdcID and  RetailChs.InStorageDate=InChsStorageHistory.InStorageDate   and RetailDate >=cdate('{0}') and RetailDate<=cdate('{1}')",StartDate.Date,EndDate.Date)));
+                                     from RetailChs ,InChsStorageHistory where ConsumptionID like 'Z%' and RetailChs.ChsMdcID=InChsStorageHistory.ChsMdcID and  RetailChs.InStorageDate=InChsStorageHistory.InStorageDate   and RetailDate >=cdate('{0}') and RetailDate<cdate('{1}')",StartDate.Date,EndDate.Date.AddDays(1))));
             Completed(70);
             this.ShowReport();
             Completed(100);

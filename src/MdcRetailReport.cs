@@ -139,7 +139,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
           
             // Only consumptions whose ID starts with X are included. Lookups use BaseInfo rows of
             // MdsType X, one NodeType for each code. An effective date stored as 1753-01-01 prints
-            // blank. Both bounds are inclusive dates with no time part.
+            // blank. Both days are inclusive, whatever the time of day.
             crpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@"select distinct Retail.*,
                                                   (select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=TypeCode)) as Type,
                                                   (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=Retail.UnitCode)) as Unit,
@@ -150,7 +150,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                                     iif( format(EffectiveDate,'YYYY-MM-DD')='1753-01-01','' ,cstr(EffectiveDate)) as EffectiveDate ,                                                                
                                                     Name,LicenseTitle,BatchNumber,
                                                     (select top 1 Standards  from InStorageHistory where Retail.BarCode=InStorageHistory.BarCode and  Retail.InStorageDate=InStorageHistory.InStorageDate )  as Standards
-                                     from Retail ,InStorageHistory where ConsumptionID like 'X%' and Retail.BarCode=InStorageHistory.BarCode and  Retail.InStorageDate=InStorageHistory.InStorageDate and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}') ",StartDate.Date,EndDate.Date)));
+                                     from Retail ,InStorageHistory where ConsumptionID like 'X%' and Retail.BarCode=InStorageHistory.BarCode and  Retail.InStorageDate=InStorageHistory.InStorageDate and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') ",StartDate.Date,EndDate.Date.AddDays(1))));
           
             
         

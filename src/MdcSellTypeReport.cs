@@ -138,7 +138,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
               (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=MdcRoom.UnitCode)) as Unit,
               (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=MdcRoom.ProductionFactoryCode)) as ProductionFactory                                                                                                   
                ,MdcRoom.BarCode,Name,TypeCode,ChsCode,MdcRoom.UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,SumSell.SumCount,SumSell.Cost,SumSell.RealPay , SumSell.RealPay-SumSell.Cost as InCome  ,iif (SumSell.RealPay=0 ,0,(SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay)   as   InComePer                     
-                FROM MdcRoom , (select BarCode, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%' and RetailDate>=Cdate('{0}') and RetailDate<=Cdate('{1}')  {2}  group by BarCode)     as SumSell   where MdcRoom.BarCode=SumSell.BarCode order by TypeCode,MdcRoom.BarCode";
+                FROM MdcRoom , (select BarCode, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%' and RetailDate>=Cdate('{0}') and RetailDate<Cdate('{1}')  {2}  group by BarCode)     as SumSell   where MdcRoom.BarCode=SumSell.BarCode order by TypeCode,MdcRoom.BarCode";
 
             // The code "*" means all types; any other code narrows to that TypeCode.
             if (bindTypeName.Code != "*")
@@ -148,7 +148,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
               (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=MdcRoom.UnitCode)) as Unit,
               (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=MdcRoom.ProductionFactoryCode)) as ProductionFactory                                                                                                   
                ,MdcRoom.BarCode,Name,TypeCode,ChsCode,MdcRoom.UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,SumSell.SumCount,SumSell.Cost,SumSell.RealPay ,     SumSell.RealPay-SumSell.Cost as InCome  ,iif (SumSell.RealPay=0 ,0,(SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay)   as   InComePer                                          
-                FROM MdcRoom , (select BarCode, sum( Count) as SumCount,sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%'   and RetailDate>=Cdate('{0}') and RetailDate<=Cdate('{1}') {2}  group by BarCode)
+                FROM MdcRoom , (select BarCode, sum( Count) as SumCount,sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%'   and RetailDate>=Cdate('{0}') and RetailDate<Cdate('{1}') {2}  group by BarCode)
                 as SumSell   where MdcRoom.BarCode=SumSell.BarCode and TypeCode='" + (bindTypeName.Code ?? "").Replace("'", "''") + "' order by TypeCode, MdcRoom.BarCode";
             }
             // Fills the {2} slot in either query; when the setting is on, IDs starting with C are
@@ -161,7 +161,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // Only {0}, {1} and {2} are formatted, so the type code must already be in the query
             // text and must not contain braces.
-            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strselectSql, dts.Date, dte.Date, str))); 
+            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strselectSql, dts.Date, dte.Date.AddDays(1), str))); 
             Completing_.Invoke(75);
 
             ShowReport();

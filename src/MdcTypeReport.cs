@@ -137,10 +137,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             // Sales with no matching category still appear under an empty name through the right
             // join, and IDs starting with P are always excluded.
             cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format("select Name as TypeName,sum(Cost) as Cost,sum(OutPay) as OutPay ,Sum(OutPay-Cost)  as InCome ,TypeCode,iif(sum(OutPay)=0,0, Sum(OutPay-Cost)*100/sum(OutPay)) as InComePer     from \r\n"
-                + "                                         (SELECT DISTINCT  Retail.BarCode, TypeCode,Retail.RetailDate,  Retail.ConsumptionID, BaseInfo.Name, Retail.InPrice * Retail.Count  as Cost ,Retail.OutPrice*Retail.Count*Retail.Discount/100  as OutPay\r\n"
+                + "                                         (SELECT DISTINCT  Retail.BarCode, Retail.InStorageDate, TypeCode,Retail.RetailDate,  Retail.ConsumptionID, BaseInfo.Name, Retail.InPrice * Retail.Count  as Cost ,Retail.OutPrice*Retail.Count*Retail.Discount/100  as OutPay\r\n"
                 + "                                               FROM ((MdcRoom LEFT OUTER JOIN      BaseInfo ON ( MdcRoom.TypeCode = BaseInfo.Code and BaseInfo.MdsType='X' and BaseInfo.NodeType='FL')) RIGHT OUTER JOIN\r\n"
                 + "                                           Retail ON MdcRoom.BarCode = Retail.BarCode))  as MdcRetailView \r\n"
-                + "                                         where  ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<=cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date, str)));
+                + "                                         where  ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date.AddDays(1), str)));
             Completing_.Invoke(70);
 
             ShowReport();

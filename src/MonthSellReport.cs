@@ -137,9 +137,9 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             {
                 str = " and ID not like 'C%'";
             }
-            // Grouping is by month number alone, so the same month in different years falls into
-            // one row; a range from March to the next April puts both Aprils together.
-            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@"SELECT month(PayDate)  as [Month], sum(Cost) as DayCost , sum(RealPay) as RealPay,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2})  group by  month(PayDate) order by month(PayDate)", dts.Date, dte.Date, str)));
+            // Grouping is by year and month, so a range from March to the next April gives two
+            // April rows, in date order.
+            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@"SELECT month(PayDate)  as [Month], sum(Cost) as DayCost , sum(RealPay) as RealPay,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2})  group by year(PayDate), month(PayDate) order by year(PayDate), month(PayDate)", dts.Date, dte.Date.AddDays(1), str)));
             Completing_.Invoke(70);
 
             ShowReport();

@@ -150,14 +150,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                                   RetailChs.ChsMdcID = InChsStorageHistory.ChsMdcID AND 
                                                   RetailChs.InStorageDate = InChsStorageHistory.InStorageDate) LEFT OUTER JOIN
                                                   Consumption ON RetailChs.ConsumptionID = Consumption.ID)
-                                                   WHERE (Consumption.ID LIKE ? and RetailDate>=? and RetailDate<=? ) order by RetailChs.RetailDate desc,RetailChs.ConsumptionID";
+                                                   WHERE (Consumption.ID LIKE ? and RetailDate>=? and RetailDate<? ) order by RetailChs.RetailDate desc,RetailChs.ConsumptionID";
             // Parameters are bound by position, so they must match the order of the ID LIKE, >=
             // and <= markers.
             OleDbParameter[] cmdParams = new OleDbParameter[]
             {
                 new OleDbParameter("@ID", "CZ" + parameterType.Value.ToString() + "%"),
                 new OleDbParameter("@StartDate", OleDbType.Date) { Value = dtStartDate.Date },
-                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date }
+                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
             DataTable rptDt = SQLHelper.ExecuteDataTable(cmdText, cmdParams);
             rpt.SetDataSource(rptDt);

@@ -157,14 +157,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                           OutContactShop.ConsumptionID = Retail.ConsumptionID) LEFT OUTER JOIN
                                           Consumption ON   Retail.ConsumptionID = Consumption.ID) LEFT OUTER JOIN
                                           InStorageHistory ON Retail.BarCode = InStorageHistory.BarCode AND Retail.InStorageDate = InStorageHistory.InStorageDate )
-                                           WHERE (Consumption.ID LIKE ? and RetailDate>=? and RetailDate<=? ) order by Retail.RetailDate desc,Consumption.ID";
+                                           WHERE (Consumption.ID LIKE ? and RetailDate>=? and RetailDate<? ) order by Retail.RetailDate desc,Consumption.ID";
             // OleDb binds "?" markers by position, not by name, so these parameters must stay in
             // the same order as the LIKE, >= and <= markers in the query.
             OleDbParameter[] cmdParams = new OleDbParameter[]
             {
                 new OleDbParameter("@ID", "CX" + parameterType.Value.ToString() + "%"),
                 new OleDbParameter("@StartDate", OleDbType.Date) { Value = dtStartDate.Date },
-                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date }
+                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
             DataTable rptDt = SQLHelper.ExecuteDataTable(cmdText, cmdParams);
 

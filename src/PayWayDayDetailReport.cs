@@ -123,13 +123,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			{
 				id=" and ID not like 'C%'";
 			}
-			// Times are cut with .Date, so PayDate<=end only matches rows on the end day if
-			// PayDate holds no time part.
+			// Times are cut with .Date, and the range ends before the midnight after the end day,
+			// so the end day is whole.
 			report.SetDataSource(SQLHelper.ExecuteDataTable(String.Format(
 				@"SELECT   BaseInfo.Name, sum(ConsumptionPay.Pay)  as  PaySum, Consumption.PayDate
                                               FROM ((Consumption RIGHT OUTER JOIN    ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                        where( PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  )  group by Name, PayDate",start.Date,end.Date,id)));
+                                        where( PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  )  group by Name, PayDate",start.Date,end.Date.AddDays(1),id)));
 			
 		
 		
@@ -235,7 +235,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 				@"SELECT   BaseInfo.Name, sum(ConsumptionPay.Pay) as PaySum,   Consumption.PayDate
                                               FROM ((Consumption RIGHT OUTER JOIN    ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                         where (PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2} and BaseInfo.NodeType = 'JS' and Consumption.ID like '%X%')   group by Name, PayDate",start.Date,end.Date,id)));
+                                         where (PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS' and Consumption.ID like '%X%')   group by Name, PayDate",start.Date,end.Date.AddDays(1),id)));
 				
 			Complete(75);
 			ShowReport();
@@ -334,7 +334,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 				@"SELECT   BaseInfo.Name,sum( ConsumptionPay.Pay) as  PaySum,  Consumption.PayDate
                                               FROM ((Consumption RIGHT OUTER JOIN    ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                          where (PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  and ID like '%Z%')  group by Name, PayDate",start.Date,end.Date,id)));
+                                          where (PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  and ID like '%Z%')  group by Name, PayDate",start.Date,end.Date.AddDays(1),id)));
 				
 			Complete(75);
 			ShowReport();

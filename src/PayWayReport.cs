@@ -124,10 +124,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // Only rows whose pay way maps to a BaseInfo entry with NodeType 'JS' are kept, which
             // turns the left join into an inner match. Sums are grouped by that name, and payments
-            // on the end day after midnight fall outside the range.
+            // on the end day after midnight are in the range.
             payWayReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@" SELECT BaseInfo.Name,   sum(ConsumptionPay.Pay)  as Payed                                              
                                               FROM ((Consumption RIGHT OUTER JOIN  ConsumptionPay ON   Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN   BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                         where(PayDate>=cdate('{0}') and PayDate<=cdate('{1}') {2} and BaseInfo.NodeType = 'JS')  group by Name", start.Date, end.Date, outstorage))); 
+                                         where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS')  group by Name", start.Date, end.Date.AddDays(1), outstorage))); 
             Completed(75);
             //显示报表
             ShowReport();

@@ -129,12 +129,12 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             string strSql = @" select distinct InStorageHistory.Name as MdcName,BatchNumber,iif( Sex ,'女' ,'男') as Sex ,                                        
                                         (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code =UnitCode)) as Unit ,
                                           (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code =ProductionFactoryCode )) as ProductionFactory ,
-                             TempRetail.* from InStorageHistory, ( select BarCode,[Count],RetailDate,InStorageDate, RegisterPrescribe.* from   Retail,RegisterPrescribe where Retail.ConsumptionID=RegisterPrescribe.ConsumptionID and RetailDate>=cdate(?) and RetailDate<=cdate(?) ) as TempRetail where InStorageHistory.BarCode=TempRetail.BarCode and InStorageHistory.InStorageDate=TempRetail.InStorageDate order by ConsumptionID";
+                             TempRetail.* from InStorageHistory, ( select BarCode,[Count],RetailDate,InStorageDate, RegisterPrescribe.* from   Retail,RegisterPrescribe where Retail.ConsumptionID=RegisterPrescribe.ConsumptionID and RetailDate>=cdate(?) and RetailDate<cdate(?) ) as TempRetail where InStorageHistory.BarCode=TempRetail.BarCode and InStorageHistory.InStorageDate=TempRetail.InStorageDate order by ConsumptionID";
             // Positional OleDb parameters: start first, then end, in the order of the ? marks.
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", dtStart.Date.ToString()),
-                new OleDbParameter("@EndDate", dtEnd.Date.ToString())
+                new OleDbParameter("@EndDate", dtEnd.Date.AddDays(1).ToString())
             };
             DataTable dt = SQLHelper.ExecuteDataTable(strSql, sqlParams);
 

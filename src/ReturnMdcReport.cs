@@ -119,7 +119,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                         InStorageHistory.BatchNumber,  iif( format(ProductionDate,'YYYY-MM-DD')='1753-01-01','' ,cstr(ProductionDate)) as ProductionDate , iif(format(EffectiveDate,'YYYY-MM-DD')='1753-01-01','' ,cstr(EffectiveDate)) as EffectiveDate ,   InStorageHistory.InStorageDate 
                                         FROM ((ReturnedMedicine LEFT OUTER JOIN   Retail ON   ReturnedMedicine.ConsumptionID = Retail.ConsumptionID AND 
                                         ReturnedMedicine.BarCode = Retail.BarCode) LEFT OUTER JOIN  InStorageHistory ON  Retail.InStorageDate = InStorageHistory.InStorageDate AND    Retail.BarCode = InStorageHistory.BarCode)
-                                      where  (ReturnDate>=cdate('{0}') and ReturnDate<=cdate('{1}') )", start.Date, end.Date))); 
+                                      where  (ReturnDate>=cdate('{0}') and ReturnDate<cdate('{1}') )", start.Date, end.Date.AddDays(1)))); 
 
             Completed(75);
             //显示报表

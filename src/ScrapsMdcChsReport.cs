@@ -144,16 +144,16 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             _EHandler(55); 
 
             // Only ChsMdcID values ending in '*' are included, which is the inverse of the herbal
-            // purchase filter. The range applies to InDate, and both bounds are midnight of the
-            // chosen days.
+            // purchase filter. The range applies to InDate, from the start day's midnight to the
+            // midnight after the end day.
             crtRDoc.SetDataSource(SQLHelper.ExecuteDataTable(string.Format("SELECT"
                 + "(select Name from BaseInfo Where (MdsType='Z' and NodeType='FL' and Code=TypeCode)) as Type,"
                 + "\r\n              (select Name from BaseInfo Where (MdsType='Z' and NodeType='DW' and Code=UnitCode)) as Unit,"
                 + "\r\n              (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=ProductionAreaCode)) as ProductionArea,  "
                 + "\r\n              (select Name from BaseInfo Where (MdsType='Z' and NodeType='GY' and Code=SupplyFactoryCode)) as SupplyFactory , "
                 + "\r\n               ChsMdcID,Name,[Count],Standards,InStorageDate,Worker ,InDate   "
-                                                   +"\r\n                FROM InChsStorageHistory  where ChsMdcID  like '%*'  and InDate >=cdate('{0}') and InDate<=cdate('{1}')",
-                                                   dtp.Value.Date,dtp1.Value.Date)));
+                                                   +"\r\n                FROM InChsStorageHistory  where ChsMdcID  like '%*'  and InDate >=cdate('{0}') and InDate<cdate('{1}')",
+                                                   dtp.Value.Date,dtp1.Value.Date.AddDays(1))));
             
             _EHandler(70);
 

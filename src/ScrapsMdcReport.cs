@@ -144,8 +144,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             _EHandler(55); 
 
             // This is the inverse of the purchase filter: only BarCodes ending in '*' are
-            // included. The range applies to InDate rather than InStorageDate, and both bounds are
-            // midnight of the chosen days.
+            // included. The range applies to InDate rather than InStorageDate, from the start day's
+            // midnight to the midnight after the end day.
             crtRDoc.SetDataSource(SQLHelper.ExecuteDataTable(string.Format("SELECT"
                 + "(select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=TypeCode)) as Type,"
                 + "\r\n              (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=UnitCode)) as Unit,"
@@ -154,8 +154,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 + "\r\n              (select Name from BaseInfo Where (MdsType='X' and NodeType='JX' and Code=DrugFormCode)) as DrugForm  ,  "
                 + "\r\n              iif( format(EffectiveDate,'YYYY-MM-DD')='1753-01-01','' ,cstr(EffectiveDate)) as EffectiveDate ,              "
                 + "\r\n               BarCode,Name,UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,[Count] ,BatchNumber,Worker ,InStorageDate ,InDate   "
-                                                   +"\r\n                FROM InStorageHistory  where BarCode like '%*' and InDate >=cdate('{0}') and InDate<=cdate('{1}')",
-                                                   dtp.Value.Date,dtp1.Value.Date)));
+                                                   +"\r\n                FROM InStorageHistory  where BarCode like '%*' and InDate >=cdate('{0}') and InDate<cdate('{1}')",
+                                                   dtp.Value.Date,dtp1.Value.Date.AddDays(1))));
             _EHandler(70);
 
             ShowReport();

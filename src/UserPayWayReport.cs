@@ -112,11 +112,11 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             string cmdText = @"  SELECT   BaseInfo.Name, sum(ConsumptionPay.Pay) as Payed,     Consumption.Worker
                                         FROM ((Consumption RIGHT OUTER JOIN   ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                          where(PayDate>=? and PayDate<=? {0} and BaseInfo.NodeType = 'JS' ) group by Name,worker";
+                                          where(PayDate>=? and PayDate<? {0} and BaseInfo.NodeType = 'JS' ) group by Name,worker";
             OleDbParameter[] cmdParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", OleDbType.Date) { Value = dtStartDate.Date },
-                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date }
+                new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
             // The start and end parameters must stay in this order to match the PayDate markers.
             DataTable rptDt = SQLHelper.ExecuteDataTable(string.Format(cmdText, wh), cmdParams);

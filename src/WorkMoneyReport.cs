@@ -126,12 +126,12 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             paramFields["EndDate"].CurrentValues.Add(paramDVEnd);
             //设置相应的统计语句并应用于报表
             string strSql = @"select  (select Name from UserInfo where ID=Guider) as GuiderName,Guider,sum( [Count]*WorkMoney) as WorkedMoney from MdcRoom ,
-                                            (SELECT Retail.BarCode,Retail.RetailDate,[Count],Guider from GuideRecord,Retail where GuideRecord.ConsumptionID=Retail.ConsumptionID and  Retail.RetailDate>=cdate(?) and Retail.RetailDate<=cdate(?)) GuideRecordTemp
+                                            (SELECT Retail.BarCode,Retail.RetailDate,[Count],Guider from GuideRecord,Retail where GuideRecord.ConsumptionID=Retail.ConsumptionID and  Retail.RetailDate>=cdate(?) and Retail.RetailDate<cdate(?)) GuideRecordTemp
                                             where MdcRoom.BarCode=GuideRecordTemp.BarCode and WorkMoney>0 group by Guider";
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", paramDVStart.Value.ToString()),
-                new OleDbParameter("@EndDate", paramDVEnd.Value.ToString())
+                new OleDbParameter("@EndDate", Convert.ToDateTime(paramDVEnd.Value).AddDays(1).ToString("yyyy-MM-dd"))
             };
 
             _completed(50);
@@ -166,14 +166,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                        Guider, 
                                        ConsumptionID                                    
                                 FROM  MdcRoom ,
-                                            (SELECT Retail.BarCode,Retail.RetailDate,[Count],Guider ,GuideRecord.ConsumptionID,UnitCode from GuideRecord,Retail where GuideRecord.ConsumptionID=Retail.ConsumptionID and  Retail.RetailDate>=cdate(?) and Retail.RetailDate<=cdate(?)) GuideRecordTemp
+                                            (SELECT Retail.BarCode,Retail.RetailDate,[Count],Guider ,GuideRecord.ConsumptionID,UnitCode from GuideRecord,Retail where GuideRecord.ConsumptionID=Retail.ConsumptionID and  Retail.RetailDate>=cdate(?) and Retail.RetailDate<cdate(?)) GuideRecordTemp
                                             where MdcRoom.BarCode=GuideRecordTemp.BarCode and WorkMoney>0 order by GuideRecordTemp.RetailDate ,ConsumptionID";
 
             string strSql = subHql;
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", paramDVStart.Value.ToString()),
-                new OleDbParameter("@EndDate", paramDVEnd.Value.ToString())
+                new OleDbParameter("@EndDate", Convert.ToDateTime(paramDVEnd.Value).AddDays(1).ToString("yyyy-MM-dd"))
             };
             ReportDocument rptDoc = CurReportViewer.ReportSource as ReportDocument;
             rptDoc.Subreports[0].SetDataSource(SQLHelper.ExecuteDataTable(strSql, sqlParams));

@@ -8,19 +8,20 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
 {
     /// <summary>
     /// The Western medicine reports: stock, purchases, care, sales by category and price type, and
-    /// issues from storage.
+    /// issues from storage, on a batch bought, sold, counted and cared for during 2024-03-31, the
+    /// last day of the range.
     /// </summary>
     public class MedicineReportTests : ReportTest
     {
         private const string Purchases = @"insert into InStorageHistory values
-            ('6901','阿莫西林','01','01','H001','0.25g*24','01','01','01','B2401',100,'2023-12-01 00:00:00','1753-01-01 00:00:00','2024-03-01 00:00:00','2024-03-01 00:00:00','王五'),
-            ('6901*','阿莫西林','01','01','H001','0.25g*24','01','01','01','B2401',24,'2023-12-01 00:00:00','2025-12-01 00:00:00','2024-03-01 00:00:00','2024-03-10 00:00:00','王五'),
+            ('6901','阿莫西林','01','01','H001','0.25g*24','01','01','01','B2401',100,'2023-12-01 00:00:00','1753-01-01 00:00:00','2024-03-31 09:00:00','2024-03-31 09:00:00','王五'),
+            ('6901*','阿莫西林','01','01','H001','0.25g*24','01','01','01','B2401',24,'2023-12-01 00:00:00','2025-12-01 00:00:00','2024-03-31 09:00:00','2024-03-31 09:10:00','王五'),
             ('6902','维生素C','02','01','H002','0.1g*100','01','01','01','B2402',50,'2024-01-01 00:00:00','2026-01-01 00:00:00','2024-04-01 00:00:00','2024-04-01 00:00:00','王五');";
 
-        private const string Sales = @"insert into Consumption values ('X240305001','2024-03-05 00:00:00',65,120,'张三');
-            insert into Retail values ('X240305001','6901','2024-03-01 00:00:00','01','01',2,30,60,100,'2024-03-05 00:00:00'),
-            ('X240305001','6902','2024-04-01 00:00:00','01','02',1,5,8,0,'2024-03-05 00:00:00'),
-            ('P240306001','6901','2024-03-01 00:00:00','01','01',-1,30,60,100,'2024-03-06 00:00:00');";
+        private const string Sales = @"insert into Consumption values ('X240305001','2024-03-31 10:30:00',65,120,'张三');
+            insert into Retail values ('X240305001','6901','2024-03-31 09:00:00','01','01',2,30,60,100,'2024-03-31 10:30:00'),
+            ('X240305001','6902','2024-04-01 00:00:00','01','02',1,5,8,0,'2024-03-31 10:30:00'),
+            ('P240306001','6901','2024-03-31 09:00:00','01','01',-1,30,60,100,'2024-03-31 18:00:00');";
 
         [Fact]
         public void CheckMdcStorageReport_NegatesStocktakingRows()
@@ -61,7 +62,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         {
             Execute(Purchases);
             DataRow row = Show(new ScrapsMdcReport()).Rows.Cast<DataRow>().Single();
-            Assert.Equal(new object[] { "6901*", 24.0, new DateTime(2025, 12, 1).ToShortDateString(), new DateTime(2024, 3, 10) },
+            Assert.Equal(new object[] { "6901*", 24.0, new DateTime(2025, 12, 1).ToShortDateString(), new DateTime(2024, 3, 31, 9, 10, 0) },
                 Values(row, "BarCode", "Count", "EffectiveDate", "InDate"));
         }
 
@@ -69,13 +70,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         public void MdcMaintenanceReport_TakesTheLatestBatch()
         {
             Execute(@"insert into MdcBatch values ('6901','B2312','01',3,'2023-06-01 00:00:00','2025-06-01 00:00:00','2023-12-01 00:00:00'),
-                ('6901','B2401','02',5,'2023-12-01 00:00:00','1753-01-01 00:00:00','2024-03-01 00:00:00');
+                ('6901','B2401','02',5,'2023-12-01 00:00:00','1753-01-01 00:00:00','2024-03-31 09:00:00');
                 insert into BaseInfo values ('02','医药二公司','X','GY');
-                insert into MdcMaintenance values ('6901','B2401','2024-03-01 00:00:00','2024-03-15 00:00:00','王五',10,'正常',''),
-                ('6902','','2024-03-01 00:00:00','2024-03-16 00:00:00','王五',10,'正常',''),
-                ('6902*','','2024-03-01 00:00:00','2024-03-16 00:00:00','王五',10,'正常','');");
+                insert into MdcMaintenance values ('6901','B2401','2024-03-31 09:00:00','2024-03-31 14:00:00','王五',10,'正常',''),
+                ('6902','','2024-03-31 09:00:00','2024-03-31 14:00:00','王五',10,'正常',''),
+                ('6902*','','2024-03-31 09:00:00','2024-03-31 14:00:00','王五',10,'正常','');");
             DataTable rows = Show(new MdcMaintenanceReport());
-            Assert.Equal(new[] { "6901 02 医药二公司 2024-03-01 00:00:00  8 B2401", "6902     0 " },
+            Assert.Equal(new[] { "6901 02 医药二公司 2024-03-31 09:00:00  8 B2401", "6902     0 " },
                 rows.Rows.Cast<DataRow>().Select(r => string.Join(" ", Values(r, "BarCode", "SupplyFactoryCode", "SupplyFactory", "InStorageDate", "EffectiveDate", "Count", "BatchNumber")
                     .Select(v => v is DateTime ? ((DateTime)v).ToString("yyyy-MM-dd HH:mm:ss") : v))).ToArray());
         }
@@ -112,10 +113,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         [Fact]
         public void MdcTypeReport_SumsEachCategory()
         {
-            Execute(Sales);
+            Execute(Sales + "insert into Retail values ('X240305001','6901','2023-12-01 00:00:00','01','01',2,30,60,100,'2024-03-31 10:30:00');");
             MdcTypeReport report = new MdcTypeReport();
             DataTable rows = Show(report);
-            Assert.Equal(new[] { "抗生素 60 120 60 01 50", "维生素 5 0 -5 02 0" },
+            Assert.Equal(new[] { "抗生素 120 240 120 01 50", "维生素 5 0 -5 02 0" },
                 rows.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).OrderBy(r => r).ToArray());
             Assert.Equal("药房", Param(report, "Company"));
         }
@@ -133,11 +134,11 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         [Fact]
         public void OutMdcStorageTypeReport_ListsIssuesFromTheChosenStore()
         {
-            Execute(Purchases + @"insert into Consumption values ('CX0324030501','2024-03-05 00:00:00',120,240,'张三'),
-                ('CX0524030601','2024-03-06 00:00:00',30,60,'张三');
+            Execute(Purchases + @"insert into Consumption values ('CX0324030501','2024-03-31 10:30:00',120,240,'张三'),
+                ('CX0524030601','2024-03-31 18:00:00',30,60,'张三');
                 insert into OutContactShop values ('CX0324030501','01');
-                insert into Retail values ('CX0324030501','6901','2024-03-01 00:00:00','01','01',4,30,60,100,'2024-03-05 00:00:00'),
-                ('CX0524030601','6901','2024-03-01 00:00:00','01','01',1,30,60,100,'2024-03-06 00:00:00');");
+                insert into Retail values ('CX0324030501','6901','2024-03-31 09:00:00','01','01',4,30,60,100,'2024-03-31 10:30:00'),
+                ('CX0524030601','6901','2024-03-31 09:00:00','01','01',1,30,60,100,'2024-03-31 18:00:00');");
             OutMdcStorageTypeReport report = new OutMdcStorageTypeReport();
             DataRow row = Show(report).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "三号库", "门诊部", "CX0324030501", "阿莫西林", 240.0, 120.0 },

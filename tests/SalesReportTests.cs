@@ -7,18 +7,18 @@ using Xunit;
 namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
 {
     /// <summary>
-    /// The sales, payment and salesperson reports, on three sales of 2024-03-05 (Western, Chinese,
-    /// an issue from storage) and one of April.
+    /// The sales, payment and salesperson reports, on three sales at 10:30 on 2024-03-31, the last
+    /// day of the range (Western, Chinese, an issue from storage), and one of April.
     /// </summary>
     public class SalesReportTests : ReportTest
     {
         private const string Sales = @"insert into Consumption values
-            ('X240305001','2024-03-05 00:00:00',90,120,'张三'), ('Z240305002','2024-03-05 00:00:00',20,50,'李四'),
-            ('CX0324030501','2024-03-05 00:00:00',10,10,'张三'), ('X240401001','2024-04-01 00:00:00',5,9,'张三');
+            ('X240305001','2024-03-31 10:30:00',90,120,'张三'), ('Z240305002','2024-03-31 10:30:00',20,50,'李四'),
+            ('CX0324030501','2024-03-31 10:30:00',10,10,'张三'), ('X240401001','2024-04-01 00:00:00',5,9,'张三');
             insert into ConsumptionPay values ('X240305001','01',100), ('X240305001','02',20), ('Z240305002','01',50),
             ('CX0324030501','01',10), ('X240401001','01',9);
-            insert into Retail values ('X240305001','6901','2024-03-01 00:00:00','01','01',2,30,60,100,'2024-03-05 00:00:00'),
-            ('X240305001','6902','2024-03-01 00:00:00','01','01',1,5,8,100,'2024-03-05 00:00:00'),
+            insert into Retail values ('X240305001','6901','2024-03-01 00:00:00','01','01',2,30,60,100,'2024-03-31 10:30:00'),
+            ('X240305001','6902','2024-03-01 00:00:00','01','01',1,5,8,100,'2024-03-31 10:30:00'),
             ('X240401001','6901','2024-03-01 00:00:00','01','01',1,30,60,100,'2024-04-01 00:00:00');
             insert into GuideRecord values ('X240305001','U1'), ('Z240305002','U1'), ('X240401001','U2');
             insert into InStorageHistory values ('6901','阿莫西林','01','01','H001','0.25g*24','01','01','01','B2401',100,
@@ -35,7 +35,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
             Execute(Sales);
             DaySellReport report = new DaySellReport();
             DataTable rows = Show(report);
-            Assert.Equal(new object[] { new DateTime(2024, 3, 5), 120.0, 180.0, 60.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
+            Assert.Equal(new object[] { new DateTime(2024, 3, 31, 10, 30, 0), 120.0, 180.0, 60.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
             Assert.Equal("销售统计日报表", Param(report, "ReportTitle"));
             Assert.Equal("2024年03月01日", Param(report, "@StartDate"));
             Assert.Equal("2024年03月31日", Param(report, "@EndDate"));
@@ -43,12 +43,12 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         }
 
         [Fact]
-        public void MonthSellReport_GroupsByMonthNumberAcrossYears()
+        public void MonthSellReport_KeepsTheSameMonthOfTwoYearsApart()
         {
             Execute(Sales + "insert into Consumption values ('X230310001','2023-03-10 00:00:00',1,2,'张三'), ('X231201001','2023-12-01 00:00:00',3,7,'张三');");
             MonthSellReport report = new MonthSellReport();
             DataTable rows = Show(report, "2023-03-01", "2024-03-31");
-            Assert.Equal(new[] { "3 121 182 61", "12 3 7 4" }, rows.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).ToArray());
+            Assert.Equal(new[] { "3 1 2 1", "12 3 7 4", "3 120 180 60" }, rows.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)).ToArray());
             Assert.Equal("2023年03月01日", Param(report, "@StartDate"));
         }
 
@@ -80,7 +80,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         {
             Execute(Sales);
             PayWayDayDetailReport report = new PayWayDayDetailReport();
-            Assert.Equal(new[] { "医保卡 20 2024-03-05", "现金 160 2024-03-05" }, PayRows(Show(report)));
+            Assert.Equal(new[] { "医保卡 20 2024-03-31", "现金 160 2024-03-31" }, PayRows(Show(report)));
             Assert.Equal("药房", Param(report, "Company"));
         }
 
@@ -88,14 +88,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         public void PayWayDayMdcDetailReport_KeepsWesternSales()
         {
             Execute(Sales);
-            Assert.Equal(new[] { "医保卡 20 2024-03-05", "现金 110 2024-03-05" }, PayRows(Show(new PayWayDayMdcDetailReport())));
+            Assert.Equal(new[] { "医保卡 20 2024-03-31", "现金 110 2024-03-31" }, PayRows(Show(new PayWayDayMdcDetailReport())));
         }
 
         [Fact]
         public void PayWayDayMdcChsDetailReport_KeepsChineseSales()
         {
             Execute(Sales);
-            Assert.Equal(new[] { "现金 50 2024-03-05" }, PayRows(Show(new PayWayDayMdcChsDetailReport())));
+            Assert.Equal(new[] { "现金 50 2024-03-31" }, PayRows(Show(new PayWayDayMdcChsDetailReport())));
         }
 
         [Fact]
@@ -142,8 +142,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
         [Fact]
         public void ReturnMdcReport_ListsReturnsWithTheirBatch()
         {
-            Execute(Sales + @"insert into ReturnedMedicine values ('X240305001','6901','01',1,60,90,'01','2024-03-05 00:00:00','张三',
-                '2024-03-10 00:00:00','李四','过敏'), ('X240305001','6901','01',1,60,90,'01','2024-03-05 00:00:00','张三','2024-04-10 00:00:00','李四','');");
+            Execute(Sales + @"insert into ReturnedMedicine values ('X240305001','6901','01',1,60,90,'01','2024-03-31 10:30:00','张三',
+                '2024-03-31 16:00:00','李四','过敏'), ('X240305001','6901','01',1,60,90,'01','2024-03-31 10:30:00','张三','2024-04-10 00:00:00','李四','');");
             ReturnMdcReport report = new ReturnMdcReport();
             DataRow row = Show(report).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "抗生素", "盒", "华北制药", "医药公司", 54.0, "阿莫西林", "0.25g*24", "B2401", new DateTime(2023, 12, 1).ToShortDateString(), "过敏" },
@@ -156,7 +156,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport.Tests
             Execute(Sales);
             CalmeVik.BRIMETEC.Facade.SysDispositionFCD.OutStorageSellReport = true;
             DataTable rows = Show(new DaySellReport());
-            Assert.Equal(new object[] { new DateTime(2024, 3, 5), 110.0, 170.0, 60.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
+            Assert.Equal(new object[] { new DateTime(2024, 3, 31, 10, 30, 0), 110.0, 170.0, 60.0 }, rows.Rows.Cast<DataRow>().Single().ItemArray);
         }
 
         [Fact]

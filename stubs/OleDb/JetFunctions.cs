@@ -104,6 +104,15 @@ namespace System.Data.OleDb
         }
     }
 
+    [SqliteFunction(Name = "year", Arguments = 1, FuncType = FunctionType.Scalar)]
+    internal class YearFunction : SqliteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            return args[0] is DBNull ? args[0] : JetFunctions.ToDate(args[0]).Year;
+        }
+    }
+
     /// <summary>
     /// Jet's IsNull: True (-1) for Null, else False (0).
     /// </summary>
