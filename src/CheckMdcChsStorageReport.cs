@@ -82,7 +82,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 report.PrintOptions.PaperSize = (PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Complete(40);
-            ParameterValues paraValues = new ParameterValues();
             ParameterDiscreteValue paraValue_1 = new ParameterDiscreteValue();
             paraValue_1.Value = Title;
             ParameterDiscreteValue paraValue_2 = new ParameterDiscreteValue();
@@ -102,7 +101,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // Counts are negated, so a loss of Count -2 at OutPrice 5 shows as SumCount 2 and
             // SumOutCash 10.
-            report.SetDataSource(SQLHelper.ExecuteDataTable(@String.Format(
+            report.SetDataSource(SQLHelper.ExecuteDataTable(String.Format(
                 @" SELECT (select Name from BaseInfo Where (MdsType='Z' and NodeType='FL' and Code=MdcChsRoom.TypeCode)) as Type,
                                     (select Name from BaseInfo Where (MdsType='Z' and NodeType='DW' and Code=MdcChsRoom.UnitCode)) as Unit,
                                     (select Name from BaseInfo Where (MdsType='Z' and NodeType='CD' and Code=MdcChsRoom.ProductionAreaCode)) as ProductionArea                                                     

@@ -81,7 +81,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 report.PrintOptions.PaperSize = (PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Complete(40);
-            ParameterValues paraValues = new ParameterValues();
             ParameterDiscreteValue paraValue_1 = new ParameterDiscreteValue();
             paraValue_1.Value = Title;
             ParameterDiscreteValue paraValue_2 = new ParameterDiscreteValue();
@@ -100,7 +99,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // Retail counts are negated, so a row with Count -3 at OutPrice 10 gives SumCount 3
             // and SumOutCash 30.
-            report.SetDataSource(SQLHelper.ExecuteDataTable(@String.Format(@"SELECT (select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=MdcRoom.TypeCode)) as Type,
+            report.SetDataSource(SQLHelper.ExecuteDataTable(String.Format(@"SELECT (select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=MdcRoom.TypeCode)) as Type,
               (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=MdcRoom.UnitCode)) as Unit,
               (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=MdcRoom.ProductionFactoryCode)) as ProductionFactory                                                                                                   
                ,MdcRoom.BarCode,Name,TypeCode,ChsCode,MdcRoom.UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,SumCheck.SumCount,SumCheck.SumOutCash                                              

@@ -87,7 +87,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 rptMdcMstSumReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Completed(40);
-            CrystalDecisions.Shared.ParameterValues paramValues = new CrystalDecisions.Shared.ParameterValues();
 
             CrystalDecisions.Shared.ParameterDiscreteValue paramReportTitle = new CrystalDecisions.Shared.ParameterDiscreteValue();
             paramReportTitle.Value = this.Title;
@@ -103,11 +102,9 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             DateTime end = ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
             paramEndDate.Value = end.Date.ToString("yyyy年MM月dd日");
 
-            CrystalDecisions.Shared.ParameterDiscreteValue paramQueryClassCode = new CrystalDecisions.Shared.ParameterDiscreteValue();
             // The category combo box must have a Bind item selected, otherwise bind is null and
             // bind.Code throws.
             Bind bind = ((ComboBox)paramGPBControl.Controls["cboType"]).SelectedItem as Bind;
-            paramQueryClassCode.Value = bind.Code;
             Completed(50);
 
             paramFields["ReportTitle"].CurrentValues.Add(paramReportTitle);

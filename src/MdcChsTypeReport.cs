@@ -107,7 +107,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 cryRpt.PrintOptions.PaperSize = (PaperSize)(SysDispositionFCD.A4_RawKind);
             }
             Completing_.Invoke(40);
-            ParameterValues parameterFieldValues = new ParameterValues();
             ParameterDiscreteValue parameterDiscreteValueTitle = new ParameterDiscreteValue();
             parameterDiscreteValueTitle.Value = Title;
             ParameterDiscreteValue parameterDiscreteValueStart = new ParameterDiscreteValue();

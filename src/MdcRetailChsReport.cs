@@ -105,7 +105,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
         
             Completed(40);
-            ParameterValues val = new ParameterValues();
 
             //参数1（报表标题）
             ParameterDiscreteValue vlt1 = new ParameterDiscreteValue();
@@ -114,13 +113,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             //参数2（开始时间）
             ParameterDiscreteValue vlt2 = new ParameterDiscreteValue();
             Completed(50);
-            DateTime StartDate = (DateTime)(this.paramGPBControl.Controls["dtpStart"] as DateTimePicker).Value;
+            DateTime StartDate = (this.paramGPBControl.Controls["dtpStart"] as DateTimePicker).Value;
             // The time of day is dropped, so the printed start is a whole day.
             vlt2.Value =StartDate.Date.ToString("yyyy年MM月dd日");
 
             //参数3（结束时间）
             ParameterDiscreteValue vlt3 = new ParameterDiscreteValue();
-            DateTime EndDate = (DateTime)(this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
+            DateTime EndDate = (this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
             vlt3.Value = EndDate.Date.ToString("yyyy年MM月dd日"); 
 
             // These names must match parameter fields in MdcRetailChsReport.rpt.

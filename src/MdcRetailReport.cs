@@ -111,7 +111,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
         
             Completed(30);
-            ParameterValues val = new ParameterValues();
 
             //参数1（报表标题）
             ParameterDiscreteValue vlt1 = new ParameterDiscreteValue();
@@ -119,14 +118,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             //参数2（开始时间）
             ParameterDiscreteValue vlt2 = new ParameterDiscreteValue();
-            DateTime StartDate = (DateTime)(this.paramGPBControl.Controls["dtpStart"] as DateTimePicker).Value;
+            DateTime StartDate = (this.paramGPBControl.Controls["dtpStart"] as DateTimePicker).Value;
             // Only the date part is kept, so the printed period shows whole days.
             vlt2.Value =StartDate.Date.ToString("yyyy年MM月dd日");
 
             //参数3（结束时间）
             ParameterDiscreteValue vlt3 = new ParameterDiscreteValue();
             Completed(40);
-            DateTime EndDate = (DateTime)(this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
+            DateTime EndDate = (this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
             vlt3.Value = EndDate.Date.ToString("yyyy年MM月dd日"); 
 
             // These parameter names must match the fields defined in MdcRetailReport.rpt, or the

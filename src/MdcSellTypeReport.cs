@@ -105,7 +105,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 cryRpt.PrintOptions.PaperSize = (PaperSize)(SysDispositionFCD.A4_RawKind);
             }
             Completing_.Invoke(30);
-            ParameterValues parameterFieldValues = new ParameterValues();
             ParameterDiscreteValue parameterDiscreteValueTitle = new ParameterDiscreteValue();
             parameterDiscreteValueTitle.Value = Title;
             ParameterDiscreteValue parameterDiscreteValueStart = new ParameterDiscreteValue();
@@ -115,14 +114,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completing_.Invoke(40);
             DateTime dte = ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
             parameterDiscreteValueEnd.Value = dte.Date.ToString("yyyy年MM月dd日");
-            ParameterDiscreteValue parameterDiscreteValueTypeCode = new ParameterDiscreteValue();
             // Expects cboType to hold Bind items; a missing selection leaves bindTypeName null and
-            // the next line throws.
+            // reading its Code below throws.
             Bind bindTypeName = ((ComboBox)paramGPBControl.Controls["cboType"]).SelectedItem as Bind;
 
-            // This type code value is built but never added to the report fields.
-            parameterDiscreteValueTypeCode.Value = bindTypeName.Code;
-        
             Completing_.Invoke(50);
 
             // Unlike the other reports, no Company value is set here.

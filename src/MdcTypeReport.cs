@@ -106,7 +106,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             }
         
             Completing_.Invoke(30);
-            ParameterValues parameterFieldValues = new ParameterValues();
             ParameterDiscreteValue parameterDiscreteValueTitle = new ParameterDiscreteValue();
             parameterDiscreteValueTitle.Value = Title;
             ParameterDiscreteValue parameterDiscreteValueStart = new ParameterDiscreteValue();

@@ -109,7 +109,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
 
             Completing_.Invoke(40);
-            ParameterValues parameterFieldValues = new ParameterValues();
             ParameterDiscreteValue parameterDiscreteValueTitle = new ParameterDiscreteValue();
             parameterDiscreteValueTitle.Value = Title;
             ParameterDiscreteValue parameterDiscreteValueStart = new ParameterDiscreteValue();

@@ -99,7 +99,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 rpt.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             completing.Invoke(30);
-            ParameterValues CurrentValues = new ParameterValues();
             //报表标题
             ParameterDiscreteValue parameterTitle = new ParameterDiscreteValue();
             parameterTitle.Value = this.Title;

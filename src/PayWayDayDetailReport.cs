@@ -105,8 +105,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			paraValue_3.Value=end.Date.ToString("yyyy年MM月dd日");
 
 			Complete(50);
-			ParameterDiscreteValue paraValue_4=new ParameterDiscreteValue();
-			paraValue_4.Value="*";			
 			// These parameter names must match the .rpt file exactly or the lookup fails.
 			pema["ReportTitle"].CurrentValues.Add(paraValue_1);
 			pema["@StartDate"].CurrentValues.Add(paraValue_2);
@@ -215,8 +213,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			paraValue_3.Value=end.Date.ToString("yyyy年MM月dd日");
 
 			Complete(50);
-			ParameterDiscreteValue paraValue_4=new ParameterDiscreteValue();
-			paraValue_4.Value="X";			
 			pema["ReportTitle"].CurrentValues.Add(paraValue_1);
 			pema["@StartDate"].CurrentValues.Add(paraValue_2);
 			pema["@EndDate"].CurrentValues.Add(paraValue_3);
@@ -316,8 +312,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			DateTime end= ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
 			paraValue_3.Value=end.Date.ToString("yyyy年MM月dd日");
 			Complete(50);
-			ParameterDiscreteValue paraValue_4=new ParameterDiscreteValue();
-			paraValue_4.Value="Z";			
 			pema["ReportTitle"].CurrentValues.Add(paraValue_1);
 			pema["@StartDate"].CurrentValues.Add(paraValue_2);
 			pema["@EndDate"].CurrentValues.Add(paraValue_3);

@@ -84,7 +84,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 payWayReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Completed(40);
-            CrystalDecisions.Shared.ParameterValues paramValues = new CrystalDecisions.Shared.ParameterValues();
 
             CrystalDecisions.Shared.ParameterDiscreteValue paramReportTitle = new CrystalDecisions.Shared.ParameterDiscreteValue();
             paramReportTitle.Value = this.Title;
@@ -99,8 +98,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             paramEndDate.Value = end.Date.ToString("yyyy年MM月dd日");
             Completed(50);
 
-            CrystalDecisions.Shared.ParameterDiscreteValue paramQueryClassCode = new CrystalDecisions.Shared.ParameterDiscreteValue();
-            paramQueryClassCode.Value = "*";
 
             paramFields["ReportTitle"].CurrentValues.Add(paramReportTitle);
             paramFields["@StartDate"].CurrentValues.Add(paramStartDate);

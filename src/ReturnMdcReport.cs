@@ -81,7 +81,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 ReturnMdcReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Completed(40);
-            CrystalDecisions.Shared.ParameterValues paramValues = new CrystalDecisions.Shared.ParameterValues();
 
             CrystalDecisions.Shared.ParameterDiscreteValue paramReportTitle = new CrystalDecisions.Shared.ParameterDiscreteValue();
             paramReportTitle.Value = this.Title;

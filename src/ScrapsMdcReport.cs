@@ -121,7 +121,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             _EHandler(40);
 
-            CrystalDecisions.Shared.ParameterValues parameterValues = new CrystalDecisions.Shared.ParameterValues();
 
             CrystalDecisions.Shared.ParameterDiscreteValue titleValue = new CrystalDecisions.Shared.ParameterDiscreteValue();
             titleValue.Value = this.Title;

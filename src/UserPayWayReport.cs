@@ -80,7 +80,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 rpt.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             completing.Invoke(40);
-            ParameterValues CurrentValues = new ParameterValues();
             //报表标题
             ParameterDiscreteValue parameterTitle = new ParameterDiscreteValue();
             parameterTitle.Value = this.Title;
@@ -91,9 +90,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             DateTime dtEndDate = (this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
             parameterEndDt.Value = dtEndDate.Date.ToString("yyyy年MM月dd日");
             completing.Invoke(50);
-            ParameterDiscreteValue parameteType = new ParameterDiscreteValue();
-            // This value is never added to a report field or used in the query.
-            parameteType.Value = "*";
             parameterFieldInfo["ReportTitle"].CurrentValues.Add(parameterTitle);
             parameterFieldInfo["@StartDate"].CurrentValues.Add(parameterStartDt);
             completing.Invoke(60);
