@@ -60,7 +60,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completed(10);
 
             //装入报表文件
-            payWayReport.Load(GetReportPath(0) + "MdcChsPayWayReport.rpt");
+            payWayReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "MdcChsPayWayReport.rpt");
 
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;

@@ -66,7 +66,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completed(10);
 
             //装入报表文件
-            rptMdcMstSumReport.Load(GetReportPath(0) + "MdcChsSellTypeSumReport.rpt");
+            rptMdcMstSumReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "MdcChsSellTypeSumReport.rpt");
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;
             Completed(20);

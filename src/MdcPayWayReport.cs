@@ -59,7 +59,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completed(10);
 
             //装入报表文件
-            payWayReport.Load(GetReportPath(0) + "MdcPayWayReport.rpt");
+            payWayReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "MdcPayWayReport.rpt");
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;
             Completed(20);

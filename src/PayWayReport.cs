@@ -65,7 +65,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
 
             //装入报表文件
-            payWayReport.Load(GetReportPath(0) + "PayWayReport.rpt");
+            payWayReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "PayWayReport.rpt");
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;
             Completed(20);

@@ -62,7 +62,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
 
             //装入报表文件
-            ReturnMdcReport.Load(GetReportPath(0) + "ReturnMdcReport.rpt");
+            ReturnMdcReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "ReturnMdcReport.rpt");
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;
             Completed(20);
