@@ -72,7 +72,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             CurReportViewer.DisplayGroupTree = false;
             Complete(20);
             CurReportViewer.ReportSource = report;
-            ParameterFields pema = CurReportViewer.ParameterFieldInfo;
+            ParameterFields paramFields = CurReportViewer.ParameterFieldInfo;
             Complete(30);
             ConnectReports(report);
             if (SysDispositionFCD.ReportPrinter != "默认打印机")
@@ -81,19 +81,19 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 report.PrintOptions.PaperSize = (PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Complete(40);
-            ParameterDiscreteValue paraValue_1 = new ParameterDiscreteValue();
-            paraValue_1.Value = Title;
-            ParameterDiscreteValue paraValue_2 = new ParameterDiscreteValue();
+            ParameterDiscreteValue titleValue = new ParameterDiscreteValue();
+            titleValue.Value = Title;
+            ParameterDiscreteValue startValue = new ParameterDiscreteValue();
             DateTime start = ((DateTimePicker)paramGPBControl.Controls["dtpStart"]).Value;
-            paraValue_2.Value = start.Date.ToString("yyyy年MM月dd日");
-            ParameterDiscreteValue paraValue_3 = new ParameterDiscreteValue();
+            startValue.Value = start.Date.ToString("yyyy年MM月dd日");
+            ParameterDiscreteValue endValue = new ParameterDiscreteValue();
             DateTime end = ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
-            paraValue_3.Value = end.Date.ToString("yyyy年MM月dd日");
+            endValue.Value = end.Date.ToString("yyyy年MM月dd日");
             Complete(50);
 			
-            pema["ReportTitle"].CurrentValues.Add(paraValue_1);
-            pema["@StartDate"].CurrentValues.Add(paraValue_2);
-            pema["@EndDate"].CurrentValues.Add(paraValue_3);
+            paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+            paramFields["@StartDate"].CurrentValues.Add(startValue);
+            paramFields["@EndDate"].CurrentValues.Add(endValue);
             Complete(60);
 
 

@@ -128,7 +128,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 crtRDoc.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
 
-            CrystalDecisions.Shared.ParameterFields participateItems = CurReportViewer.ParameterFieldInfo;
+            CrystalDecisions.Shared.ParameterFields paramFields = CurReportViewer.ParameterFieldInfo;
 
             _EHandler(40);
 
@@ -146,8 +146,8 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             dayValue.Value = numDay.Value;
 
             // Parameter names must match those defined in MdcEffectingReport.rpt exactly.
-            participateItems["ReportTitle"].CurrentValues.Add(titleValue);
-            participateItems["@Day"].CurrentValues.Add(dayValue);
+            paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+            paramFields["@Day"].CurrentValues.Add(dayValue);
 
             _EHandler(55);
 

@@ -94,7 +94,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             CurReportViewer.ReportSource = crpt;
             Completed(30);
             this.ConnectReports(crpt);
-            CrystalDecisions.Shared.ParameterFields crtPF = CurReportViewer.ParameterFieldInfo;
+            CrystalDecisions.Shared.ParameterFields paramFields = CurReportViewer.ParameterFieldInfo;
             // A configured printer replaces the default printer and uses the A4 raw paper kind.
             // The default printer leaves the report's own settings alone.
             if (SysDispositionFCD.ReportPrinter != "默认打印机")
@@ -107,25 +107,25 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completed(40);
 
             //参数1（报表标题）
-            ParameterDiscreteValue vlt1 = new ParameterDiscreteValue();
-            vlt1.Value = this.Title;
+            ParameterDiscreteValue titleValue = new ParameterDiscreteValue();
+            titleValue.Value = this.Title;
 
             //参数2（开始时间）
-            ParameterDiscreteValue vlt2 = new ParameterDiscreteValue();
+            ParameterDiscreteValue startValue = new ParameterDiscreteValue();
             Completed(50);
             DateTime StartDate = (this.paramGPBControl.Controls["dtpStart"] as DateTimePicker).Value;
             // The time of day is dropped, so the printed start is a whole day.
-            vlt2.Value =StartDate.Date.ToString("yyyy年MM月dd日");
+            startValue.Value =StartDate.Date.ToString("yyyy年MM月dd日");
 
             //参数3（结束时间）
-            ParameterDiscreteValue vlt3 = new ParameterDiscreteValue();
+            ParameterDiscreteValue endValue = new ParameterDiscreteValue();
             DateTime EndDate = (this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
-            vlt3.Value = EndDate.Date.ToString("yyyy年MM月dd日"); 
+            endValue.Value = EndDate.Date.ToString("yyyy年MM月dd日"); 
 
             // These names must match parameter fields in MdcRetailChsReport.rpt.
-            crtPF["ReportTitle"].CurrentValues.Add(vlt1);       
-            crtPF["@StartDate"].CurrentValues.Add(vlt2);
-            crtPF["@EndDate"].CurrentValues.Add(vlt3);
+            paramFields["ReportTitle"].CurrentValues.Add(titleValue);       
+            paramFields["@StartDate"].CurrentValues.Add(startValue);
+            paramFields["@EndDate"].CurrentValues.Add(endValue);
 
             Completed(55);
             // Only consumption IDs starting with Z are included. Lookups use BaseInfo with MdsType

@@ -97,7 +97,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             CurReportViewer.DisplayGroupTree = false;
             CurReportViewer.ReportSource = crpt;
             Completed(20);
-            CrystalDecisions.Shared.ParameterFields crtPF = CurReportViewer.ParameterFieldInfo;
+            CrystalDecisions.Shared.ParameterFields paramFields = CurReportViewer.ParameterFieldInfo;
                      
             this.ConnectReports(crpt);
 
@@ -113,26 +113,26 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completed(30);
 
             //参数1（报表标题）
-            ParameterDiscreteValue vlt1 = new ParameterDiscreteValue();
-            vlt1.Value = this.Title;
+            ParameterDiscreteValue titleValue = new ParameterDiscreteValue();
+            titleValue.Value = this.Title;
 
             //参数2（开始时间）
-            ParameterDiscreteValue vlt2 = new ParameterDiscreteValue();
+            ParameterDiscreteValue startValue = new ParameterDiscreteValue();
             DateTime StartDate = (this.paramGPBControl.Controls["dtpStart"] as DateTimePicker).Value;
             // Only the date part is kept, so the printed period shows whole days.
-            vlt2.Value =StartDate.Date.ToString("yyyy年MM月dd日");
+            startValue.Value =StartDate.Date.ToString("yyyy年MM月dd日");
 
             //参数3（结束时间）
-            ParameterDiscreteValue vlt3 = new ParameterDiscreteValue();
+            ParameterDiscreteValue endValue = new ParameterDiscreteValue();
             Completed(40);
             DateTime EndDate = (this.paramGPBControl.Controls["dtpEnd"] as DateTimePicker).Value;
-            vlt3.Value = EndDate.Date.ToString("yyyy年MM月dd日"); 
+            endValue.Value = EndDate.Date.ToString("yyyy年MM月dd日"); 
 
             // These parameter names must match the fields defined in MdcRetailReport.rpt, or the
             // lookup fails.
-            crtPF["ReportTitle"].CurrentValues.Add(vlt1);
-            crtPF["@StartDate"].CurrentValues.Add(vlt2);
-            crtPF["@EndDate"].CurrentValues.Add(vlt3);
+            paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+            paramFields["@StartDate"].CurrentValues.Add(startValue);
+            paramFields["@EndDate"].CurrentValues.Add(endValue);
 
             Completed(50);  
           

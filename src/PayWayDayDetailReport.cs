@@ -80,7 +80,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			CurReportViewer.DisplayGroupTree=false;
 			Complete(20);
 			CurReportViewer.ReportSource=report;
-			ParameterFields pema=CurReportViewer.ParameterFieldInfo;
+			ParameterFields paramFields=CurReportViewer.ParameterFieldInfo;
 			Complete(30);
 			ConnectReports(report);
             // The literal is the setting for the system default printer; only a named printer gets
@@ -92,27 +92,26 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			}
 
 			Complete(40);
-			ParameterValues paraValues=new ParameterValues();
-			ParameterDiscreteValue paraValue_1=new ParameterDiscreteValue();
-			paraValue_1.Value=Title;
-			ParameterDiscreteValue paraValue_2=new ParameterDiscreteValue();
+			ParameterDiscreteValue titleValue=new ParameterDiscreteValue();
+			titleValue.Value=Title;
+			ParameterDiscreteValue startValue=new ParameterDiscreteValue();
 			DateTime start= ((DateTimePicker)paramGPBControl.Controls["dtpStart"]).Value;
 			// Start and end reach the report as display text only, e.g. 2024-03-05 becomes
 			// "2024年03月05日"; the rows are filtered by the query below.
-			paraValue_2.Value=start.Date.ToString("yyyy年MM月dd日");
-			ParameterDiscreteValue paraValue_3=new ParameterDiscreteValue();
+			startValue.Value=start.Date.ToString("yyyy年MM月dd日");
+			ParameterDiscreteValue endValue=new ParameterDiscreteValue();
 			DateTime end= ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
-			paraValue_3.Value=end.Date.ToString("yyyy年MM月dd日");
+			endValue.Value=end.Date.ToString("yyyy年MM月dd日");
 
 			Complete(50);
 			// These parameter names must match the .rpt file exactly or the lookup fails.
-			pema["ReportTitle"].CurrentValues.Add(paraValue_1);
-			pema["@StartDate"].CurrentValues.Add(paraValue_2);
-			pema["@EndDate"].CurrentValues.Add(paraValue_3);
+			paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+			paramFields["@StartDate"].CurrentValues.Add(startValue);
+			paramFields["@EndDate"].CurrentValues.Add(endValue);
 			Complete(60);
-			ParameterDiscreteValue paraValue_5=new ParameterDiscreteValue();
-			paraValue_5.Value=CompanyName;
-			pema["Company"].CurrentValues.Add(paraValue_5);
+			ParameterDiscreteValue companyValue=new ParameterDiscreteValue();
+			companyValue.Value=CompanyName;
+			paramFields["Company"].CurrentValues.Add(companyValue);
 		
 			// When OutStorageSellReport is set, consumptions whose ID starts with 'C' are left out
 			// of the totals.
@@ -191,7 +190,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			CurReportViewer.DisplayGroupTree=false;
 			Complete(20);
 			CurReportViewer.ReportSource=report;
-			ParameterFields pema=CurReportViewer.ParameterFieldInfo;
+			ParameterFields paramFields=CurReportViewer.ParameterFieldInfo;
 			Complete(30);
 			ConnectReports(report);
 			//设置打印机
@@ -202,24 +201,23 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			}
 
 			Complete(40);
-			ParameterValues paraValues=new ParameterValues();
-			ParameterDiscreteValue paraValue_1=new ParameterDiscreteValue();
-			paraValue_1.Value=Title;
-			ParameterDiscreteValue paraValue_2=new ParameterDiscreteValue();
+			ParameterDiscreteValue titleValue=new ParameterDiscreteValue();
+			titleValue.Value=Title;
+			ParameterDiscreteValue startValue=new ParameterDiscreteValue();
 			DateTime start= ((DateTimePicker)paramGPBControl.Controls["dtpStart"]).Value;
-			paraValue_2.Value=start.Date.ToString("yyyy年MM月dd日");
-			ParameterDiscreteValue paraValue_3=new ParameterDiscreteValue();
+			startValue.Value=start.Date.ToString("yyyy年MM月dd日");
+			ParameterDiscreteValue endValue=new ParameterDiscreteValue();
 			DateTime end= ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
-			paraValue_3.Value=end.Date.ToString("yyyy年MM月dd日");
+			endValue.Value=end.Date.ToString("yyyy年MM月dd日");
 
 			Complete(50);
-			pema["ReportTitle"].CurrentValues.Add(paraValue_1);
-			pema["@StartDate"].CurrentValues.Add(paraValue_2);
-			pema["@EndDate"].CurrentValues.Add(paraValue_3);
+			paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+			paramFields["@StartDate"].CurrentValues.Add(startValue);
+			paramFields["@EndDate"].CurrentValues.Add(endValue);
 			Complete(60);
-			ParameterDiscreteValue paraValue_5=new ParameterDiscreteValue();
-			paraValue_5.Value=CompanyName;
-			pema["Company"].CurrentValues.Add(paraValue_5);
+			ParameterDiscreteValue companyValue=new ParameterDiscreteValue();
+			companyValue.Value=CompanyName;
+			paramFields["Company"].CurrentValues.Add(companyValue);
 			string id="";
 			if(SysDispositionFCD.OutStorageSellReport)
 			{
@@ -291,7 +289,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			CurReportViewer.DisplayGroupTree=false;
 			Complete(20);
 			CurReportViewer.ReportSource=report;
-			ParameterFields pema=CurReportViewer.ParameterFieldInfo;
+			ParameterFields paramFields=CurReportViewer.ParameterFieldInfo;
 			Complete(30);
 			ConnectReports(report);
 			//设置打印机
@@ -302,23 +300,22 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			}
 
 			Complete(40);
-			ParameterValues paraValues=new ParameterValues();
-			ParameterDiscreteValue paraValue_1=new ParameterDiscreteValue();
-			paraValue_1.Value=Title;
-			ParameterDiscreteValue paraValue_2=new ParameterDiscreteValue();
+			ParameterDiscreteValue titleValue=new ParameterDiscreteValue();
+			titleValue.Value=Title;
+			ParameterDiscreteValue startValue=new ParameterDiscreteValue();
 			DateTime start= ((DateTimePicker)paramGPBControl.Controls["dtpStart"]).Value;
-			paraValue_2.Value=start.Date.ToString("yyyy年MM月dd日");
-			ParameterDiscreteValue paraValue_3=new ParameterDiscreteValue();
+			startValue.Value=start.Date.ToString("yyyy年MM月dd日");
+			ParameterDiscreteValue endValue=new ParameterDiscreteValue();
 			DateTime end= ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
-			paraValue_3.Value=end.Date.ToString("yyyy年MM月dd日");
+			endValue.Value=end.Date.ToString("yyyy年MM月dd日");
 			Complete(50);
-			pema["ReportTitle"].CurrentValues.Add(paraValue_1);
-			pema["@StartDate"].CurrentValues.Add(paraValue_2);
-			pema["@EndDate"].CurrentValues.Add(paraValue_3);
+			paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+			paramFields["@StartDate"].CurrentValues.Add(startValue);
+			paramFields["@EndDate"].CurrentValues.Add(endValue);
 			Complete(60);
-			ParameterDiscreteValue paraValue_5=new ParameterDiscreteValue();
-			paraValue_5.Value=CompanyName;
-			pema["Company"].CurrentValues.Add(paraValue_5);
+			ParameterDiscreteValue companyValue=new ParameterDiscreteValue();
+			companyValue.Value=CompanyName;
+			paramFields["Company"].CurrentValues.Add(companyValue);
 			string id="";
 			if(SysDispositionFCD.OutStorageSellReport)
 			{

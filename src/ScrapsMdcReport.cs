@@ -110,7 +110,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             //连接报表
             ConnectReports(crtRDoc);
 
-            CrystalDecisions.Shared.ParameterFields participateItems = CurReportViewer.ParameterFieldInfo;
+            CrystalDecisions.Shared.ParameterFields paramFields = CurReportViewer.ParameterFieldInfo;
             //打印机
             if (SysDispositionFCD.ReportPrinter != "默认打印机")
             {
@@ -136,9 +136,9 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             CrystalDecisions.Shared.ParameterDiscreteValue endDateValue = new CrystalDecisions.Shared.ParameterDiscreteValue();
             DateTimePicker dtp1 = (DateTimePicker)paramGPBControl.Controls["dtpEnd"];
             endDateValue.Value = dtp1.Value.Date.ToString("yyyy年MM月dd日");
-            participateItems["ReportTitle"].CurrentValues.Add(titleValue);
-            participateItems["@StartDate"].CurrentValues.Add(startDateValue);
-            participateItems["@EndDate"].CurrentValues.Add(endDateValue);
+            paramFields["ReportTitle"].CurrentValues.Add(titleValue);
+            paramFields["@StartDate"].CurrentValues.Add(startDateValue);
+            paramFields["@EndDate"].CurrentValues.Add(endDateValue);
 
             _EHandler(55); 
 
