@@ -131,15 +131,15 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             fields["Company"].CurrentValues.Add(parameterDiscreteValueCompany);
             // When the outgoing storage setting is on, rows whose ID starts with C are left out of
             // the sums; otherwise no extra filter is added.
-            string str = "";
+            string outstorage = "";
             if (SysDispositionFCD.OutStorageSellReport)
             {
-                str = " and ID not like 'C%'";
+                outstorage = " and ID not like 'C%'";
             }
 
             // Grouping by PayDate gives one row per distinct PayDate value; InCome is RealPay
             // minus Cost, for example 120 paid on 90 cost gives 30.
-            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@" SELECT PayDate as [Day], sum(Cost) as DayCost , sum(RealPay) as RealPay  ,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2})  group by PayDate order by PayDate ", dts.Date, dte.Date.AddDays(1),str)));
+            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@" SELECT PayDate as [Day], sum(Cost) as DayCost , sum(RealPay) as RealPay  ,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2})  group by PayDate order by PayDate ", dts.Date, dte.Date.AddDays(1),outstorage)));
             Completing_.Invoke(70);
             
             ShowReport();

@@ -62,29 +62,29 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             //构造Crystal Report的显示器
             this.CurReportViewer = new CrystalDecisions.Windows.Forms.CrystalReportViewer();
             //构造报表
-            CrystalDecisions.CrystalReports.Engine.ReportDocument rptMdcMstSumReport = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
+            CrystalDecisions.CrystalReports.Engine.ReportDocument rptMdcChsSellTypeSumReport = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
             Completed(10);
 
             //装入报表文件
-            rptMdcMstSumReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "MdcChsSellTypeSumReport.rpt");
+            rptMdcChsSellTypeSumReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "MdcChsSellTypeSumReport.rpt");
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;
             Completed(20);
             //找到crystalReportViewer中的ReportSource联结
-            this.CurReportViewer.ReportSource = rptMdcMstSumReport;
+            this.CurReportViewer.ReportSource = rptMdcChsSellTypeSumReport;
             //显示
             CrystalDecisions.Shared.ParameterFields paramFields = this.CurReportViewer.ParameterFieldInfo;
 
             Completed(30);
             // Connection settings are applied before printer options and parameters are set on the
             // loaded report.
-            this.ConnectReports(rptMdcMstSumReport);
+            this.ConnectReports(rptMdcChsSellTypeSumReport);
             // The default printer is used only when the configured name equals the default-printer
             // label, and in that case paper size is left as it is in the report file.
             if (SysDispositionFCD.ReportPrinter != "默认打印机")
             {
-                rptMdcMstSumReport.PrintOptions.PrinterName = SysDispositionFCD.ReportPrinter;
-                rptMdcMstSumReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
+                rptMdcChsSellTypeSumReport.PrintOptions.PrinterName = SysDispositionFCD.ReportPrinter;
+                rptMdcChsSellTypeSumReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Completed(40);
 
@@ -146,7 +146,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             }
             // The range ends before the midnight after the end day, so records timed later on the
             // end day are in it.
-            rptMdcMstSumReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strSql, start.Date, end.Date.AddDays(1), outstorage))); 
+            rptMdcChsSellTypeSumReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strSql, start.Date, end.Date.AddDays(1), outstorage))); 
 
 
             Completed(75);

@@ -126,10 +126,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             parameterDiscreteValueCompany.Value = CompanyName;
             fields["Company"].CurrentValues.Add(parameterDiscreteValueCompany);
             // When the setting is on, herbal sales whose ConsumptionID starts with C are excluded.
-            string str = "";
+            string outstorage = "";
             if (SysDispositionFCD.OutStorageSellReport)
             {
-                str = " and ConsumptionID not like 'C%'";
+                outstorage = " and ConsumptionID not like 'C%'";
             }
 
             // Same as the medicine category report, but it joins RetailChs to MdcChsRoom by ID and
@@ -140,7 +140,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                           from  (SELECT DISTINCT  RetailChs.ChsMdcID, RetailChs.InStorageDate, RetailChs.RetailDate, MdcChsRoom.TypeCode, RetailChs.ConsumptionID,   BaseInfo.Name,RetailChs.InPrice * RetailChs.COUNT  AS Cost, 
                                           RetailChs.OutPrice * RetailChs.COUNT * RetailChs.Discount / 100  AS OutPay
                                           FROM((MdcChsRoom LEFT OUTER JOIN   BaseInfo ON (MdcChsRoom.TypeCode = BaseInfo.Code AND  BaseInfo.MdsType = 'Z' AND BaseInfo.NodeType = 'FL')) RIGHT OUTER JOIN
-                                      RetailChs ON MdcChsRoom.ID = RetailChs.ChsMdcID)) as MdcRetailChsView where  ConsumptionID not like 'P%'  and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date.AddDays(1), str)));
+                                      RetailChs ON MdcChsRoom.ID = RetailChs.ChsMdcID)) as MdcRetailChsView where  ConsumptionID not like 'P%'  and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date.AddDays(1), outstorage)));
             Completing_.Invoke(75);
 
             ShowReport();

@@ -114,9 +114,9 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             Completing_.Invoke(40);
             DateTime dte = ((DateTimePicker)paramGPBControl.Controls["dtpEnd"]).Value;
             parameterDiscreteValueEnd.Value = dte.Date.ToString("yyyy年MM月dd日");
-            // Expects cboType to hold Bind items; a missing selection leaves bindTypeName null and
+            // Expects cboType to hold Bind items; a missing selection leaves bind null and
             // reading its Code below throws.
-            Bind bindTypeName = ((ComboBox)paramGPBControl.Controls["cboType"]).SelectedItem as Bind;
+            Bind bind = ((ComboBox)paramGPBControl.Controls["cboType"]).SelectedItem as Bind;
 
             Completing_.Invoke(50);
 
@@ -136,7 +136,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 FROM MdcRoom , (select BarCode, sum( Count) as SumCount,  sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%' and RetailDate>=Cdate('{0}') and RetailDate<Cdate('{1}')  {2}  group by BarCode)     as SumSell   where MdcRoom.BarCode=SumSell.BarCode order by TypeCode,MdcRoom.BarCode";
 
             // The code "*" means all types; any other code narrows to that TypeCode.
-            if (bindTypeName.Code != "*")
+            if (bind.Code != "*")
             {
                 strselectSql =
         @"SELECT(select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=MdcRoom.TypeCode)) as Type,
@@ -144,19 +144,19 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
               (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=MdcRoom.ProductionFactoryCode)) as ProductionFactory                                                                                                   
                ,MdcRoom.BarCode,Name,TypeCode,ChsCode,MdcRoom.UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,SumSell.SumCount,SumSell.Cost,SumSell.RealPay ,     SumSell.RealPay-SumSell.Cost as InCome  ,iif (SumSell.RealPay=0 ,0,(SumSell.RealPay-SumSell.Cost)*100/ SumSell.RealPay)   as   InComePer                                          
                 FROM MdcRoom , (select BarCode, sum( Count) as SumCount,sum(InPrice*[Count])  as Cost,sum(OutPrice*[Count]*Discount/100) as RealPay from Retail where ConsumptionID not like 'P%'   and RetailDate>=Cdate('{0}') and RetailDate<Cdate('{1}') {2}  group by BarCode)
-                as SumSell   where MdcRoom.BarCode=SumSell.BarCode and TypeCode='" + (bindTypeName.Code ?? "").Replace("'", "''") + "' order by TypeCode, MdcRoom.BarCode";
+                as SumSell   where MdcRoom.BarCode=SumSell.BarCode and TypeCode='" + (bind.Code ?? "").Replace("'", "''") + "' order by TypeCode, MdcRoom.BarCode";
             }
             // Fills the {2} slot in either query; when the setting is on, IDs starting with C are
             // excluded.
-            string str = "";
+            string outstorage = "";
             if (SysDispositionFCD.OutStorageSellReport)
             {
-                str = " and ConsumptionID not like 'C%'";
+                outstorage = " and ConsumptionID not like 'C%'";
             }
 
             // Only {0}, {1} and {2} are formatted, so the type code must already be in the query
             // text and must not contain braces.
-            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strselectSql, dts.Date, dte.Date.AddDays(1), str))); 
+            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(strselectSql, dts.Date, dte.Date.AddDays(1), outstorage))); 
             Completing_.Invoke(75);
 
             ShowReport();

@@ -125,10 +125,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
           
             // The filter is on ConsumptionID here because the query reads from Retail rather than
             // Consumption.
-            string str = "";
+            string outstorage = "";
             if (SysDispositionFCD.OutStorageSellReport)
             {
-                str = " and ConsumptionID not like 'C%'";
+                outstorage = " and ConsumptionID not like 'C%'";
             }
 
             // Each retail line's pay is price times count times discount percent, for example 10 ×
@@ -139,7 +139,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 + "                                         (SELECT DISTINCT  Retail.BarCode, Retail.InStorageDate, TypeCode,Retail.RetailDate,  Retail.ConsumptionID, BaseInfo.Name, Retail.InPrice * Retail.Count  as Cost ,Retail.OutPrice*Retail.Count*Retail.Discount/100  as OutPay\r\n"
                 + "                                               FROM ((MdcRoom LEFT OUTER JOIN      BaseInfo ON ( MdcRoom.TypeCode = BaseInfo.Code and BaseInfo.MdsType='X' and BaseInfo.NodeType='FL')) RIGHT OUTER JOIN\r\n"
                 + "                                           Retail ON MdcRoom.BarCode = Retail.BarCode))  as MdcRetailView \r\n"
-                + "                                         where  ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date.AddDays(1), str)));
+                + "                                         where  ConsumptionID not like 'P%' and RetailDate>=cdate('{0}') and RetailDate<cdate('{1}') {2} group by Name ,TypeCode", dts.Date, dte.Date.AddDays(1), outstorage)));
             Completing_.Invoke(70);
 
             ShowReport();

@@ -131,14 +131,14 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             fields["Company"].CurrentValues.Add(parameterDiscreteValueCompany);
             // When the outgoing storage setting is on, IDs starting with C are excluded from the
             // totals.
-            string str = "";
+            string outstorage = "";
             if (SysDispositionFCD.OutStorageSellReport)
             {
-                str = " and ID not like 'C%'";
+                outstorage = " and ID not like 'C%'";
             }
             // Grouping is by year and month, so a range from March to the next April gives two
             // April rows, in date order.
-            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@"SELECT month(PayDate)  as [Month], sum(Cost) as DayCost , sum(RealPay) as RealPay,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2})  group by year(PayDate), month(PayDate) order by year(PayDate), month(PayDate)", dts.Date, dte.Date.AddDays(1), str)));
+            cryRpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(@"SELECT month(PayDate)  as [Month], sum(Cost) as DayCost , sum(RealPay) as RealPay,sum(RealPay-Cost) as InCome FROM Consumption  where(PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2})  group by year(PayDate), month(PayDate) order by year(PayDate), month(PayDate)", dts.Date, dte.Date.AddDays(1), outstorage)));
             Completing_.Invoke(70);
 
             ShowReport();

@@ -115,10 +115,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 		
 			// When OutStorageSellReport is set, consumptions whose ID starts with 'C' are left out
 			// of the totals.
-			string id="";
+			string outstorage="";
 			if(SysDispositionFCD.OutStorageSellReport)
 			{
-				id=" and ID not like 'C%'";
+				outstorage=" and ID not like 'C%'";
 			}
 			// Times are cut with .Date, and the range ends before the midnight after the end day,
 			// so the end day is whole.
@@ -126,7 +126,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 				@"SELECT   BaseInfo.Name, sum(ConsumptionPay.Pay)  as  PaySum, Consumption.PayDate
                                               FROM ((Consumption RIGHT OUTER JOIN    ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                        where( PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  )  group by Name, PayDate",start.Date,end.Date.AddDays(1),id)));
+                                        where( PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  )  group by Name, PayDate",start.Date,end.Date.AddDays(1),outstorage)));
 			
 		
 		
@@ -218,18 +218,18 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			ParameterDiscreteValue companyValue=new ParameterDiscreteValue();
 			companyValue.Value=CompanyName;
 			paramFields["Company"].CurrentValues.Add(companyValue);
-			string id="";
+			string outstorage="";
 			if(SysDispositionFCD.OutStorageSellReport)
 			{
 				// ID is qualified with the table here because the query joins several tables.
-				id=" and Consumption.ID not like 'C%'";
+				outstorage=" and Consumption.ID not like 'C%'";
 			}
 
 			report.SetDataSource(SQLHelper.ExecuteDataTable(String.Format(
 				@"SELECT   BaseInfo.Name, sum(ConsumptionPay.Pay) as PaySum,   Consumption.PayDate
                                               FROM ((Consumption RIGHT OUTER JOIN    ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                         where (PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS' and Consumption.ID like '%X%')   group by Name, PayDate",start.Date,end.Date.AddDays(1),id)));
+                                         where (PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS' and Consumption.ID like '%X%')   group by Name, PayDate",start.Date,end.Date.AddDays(1),outstorage)));
 				
 			Complete(75);
 			ShowReport();
@@ -316,16 +316,16 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 			ParameterDiscreteValue companyValue=new ParameterDiscreteValue();
 			companyValue.Value=CompanyName;
 			paramFields["Company"].CurrentValues.Add(companyValue);
-			string id="";
+			string outstorage="";
 			if(SysDispositionFCD.OutStorageSellReport)
 			{
-				id=" and Consumption.ID not like 'C%'";
+				outstorage=" and Consumption.ID not like 'C%'";
 			}
 			report.SetDataSource(SQLHelper.ExecuteDataTable(String.Format(
 				@"SELECT   BaseInfo.Name,sum( ConsumptionPay.Pay) as  PaySum,  Consumption.PayDate
                                               FROM ((Consumption RIGHT OUTER JOIN    ConsumptionPay ON    Consumption.ID = ConsumptionPay.ConsumptionID) LEFT OUTER JOIN
                                               BaseInfo ON ConsumptionPay.PayWay = BaseInfo.Code)
-                                          where (PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  and ID like '%Z%')  group by Name, PayDate",start.Date,end.Date.AddDays(1),id)));
+                                          where (PayDate>=cdate('{0}') and PayDate<cdate('{1}') {2} and BaseInfo.NodeType = 'JS'  and ID like '%Z%')  group by Name, PayDate",start.Date,end.Date.AddDays(1),outstorage)));
 				
 			Complete(75);
 			ShowReport();

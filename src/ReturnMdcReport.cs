@@ -57,28 +57,28 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             //构造Crystal Report的显示器
             this.CurReportViewer = new CrystalDecisions.Windows.Forms.CrystalReportViewer();
             //构造报表
-            CrystalDecisions.CrystalReports.Engine.ReportDocument ReturnMdcReport = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
+            CrystalDecisions.CrystalReports.Engine.ReportDocument returnMdcReport = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
             Completed(10);
 
 
             //装入报表文件
-            ReturnMdcReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "ReturnMdcReport.rpt");
+            returnMdcReport.Load(GetReportPath(Common.Report_PaperSize.A4) + "ReturnMdcReport.rpt");
             this.CurReportViewer.ShowGroupTreeButton = false;
             this.CurReportViewer.DisplayGroupTree = false;
             Completed(20);
             //找到crystalReportViewer中的ReportSource联结
-            this.CurReportViewer.ReportSource = ReturnMdcReport;
+            this.CurReportViewer.ReportSource = returnMdcReport;
             //显示
             CrystalDecisions.Shared.ParameterFields paramFields = this.CurReportViewer.ParameterFieldInfo;
 
             Completed(30);
-            this.ConnectReports(ReturnMdcReport);
+            this.ConnectReports(returnMdcReport);
             // The printer and A4 paper are overridden only when a non-default printer is
             // configured.
             if (SysDispositionFCD.ReportPrinter != "默认打印机")
             {
-                ReturnMdcReport.PrintOptions.PrinterName = SysDispositionFCD.ReportPrinter;
-                ReturnMdcReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
+                returnMdcReport.PrintOptions.PrinterName = SysDispositionFCD.ReportPrinter;
+                returnMdcReport.PrintOptions.PaperSize = (CrystalDecisions.Shared.PaperSize)SysDispositionFCD.A4_RawKind;
             }
             Completed(40);
 
@@ -106,7 +106,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             // Company
 
             //设置数据源
-  ReturnMdcReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format( @" SELECT distinct (select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=InStorageHistory.TypeCode)) as Type,
+  returnMdcReport.SetDataSource(SQLHelper.ExecuteDataTable(string.Format( @" SELECT distinct (select Name from BaseInfo Where (MdsType='X' and NodeType='FL' and Code=InStorageHistory.TypeCode)) as Type,
                                        (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code=ReturnedMedicine.UnitCode)) as Unit,
                                        (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code=InStorageHistory.ProductionFactoryCode)) as ProductionFactory,
                                        (select Name from BaseInfo Where (MdsType='X' and NodeType='GY' and Code=InStorageHistory.SupplyFactoryCode)) as SupplyFactory,     

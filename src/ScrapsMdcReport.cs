@@ -130,12 +130,12 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             _EHandler(50);
 
             // Requires DateTimePicker controls named "dtpStart" and "dtpEnd" from GetParametDate.
-            DateTimePicker dtp = (DateTimePicker)paramGPBControl.Controls["dtpStart"];
+            DateTimePicker dtpStart = (DateTimePicker)paramGPBControl.Controls["dtpStart"];
             // These strings are for display only. The query filters with the DateTime values.
-            startDateValue.Value = dtp.Value.Date.ToString("yyyy年MM月dd日");
+            startDateValue.Value = dtpStart.Value.Date.ToString("yyyy年MM月dd日");
             CrystalDecisions.Shared.ParameterDiscreteValue endDateValue = new CrystalDecisions.Shared.ParameterDiscreteValue();
-            DateTimePicker dtp1 = (DateTimePicker)paramGPBControl.Controls["dtpEnd"];
-            endDateValue.Value = dtp1.Value.Date.ToString("yyyy年MM月dd日");
+            DateTimePicker dtpEnd = (DateTimePicker)paramGPBControl.Controls["dtpEnd"];
+            endDateValue.Value = dtpEnd.Value.Date.ToString("yyyy年MM月dd日");
             paramFields["ReportTitle"].CurrentValues.Add(titleValue);
             paramFields["@StartDate"].CurrentValues.Add(startDateValue);
             paramFields["@EndDate"].CurrentValues.Add(endDateValue);
@@ -154,7 +154,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 + "\r\n              iif( format(EffectiveDate,'YYYY-MM-DD')='1753-01-01','' ,cstr(EffectiveDate)) as EffectiveDate ,              "
                 + "\r\n               BarCode,Name,UnitCode,LicenseTitle,Standards,ProductionFactoryCode  ,[Count] ,BatchNumber,Worker ,InStorageDate ,InDate   "
                                                    +"\r\n                FROM InStorageHistory  where BarCode like '%*' and InDate >=cdate('{0}') and InDate<cdate('{1}')",
-                                                   dtp.Value.Date,dtp1.Value.Date.AddDays(1))));
+                                                   dtpStart.Value.Date,dtpEnd.Value.Date.AddDays(1))));
             _EHandler(70);
 
             ShowReport();

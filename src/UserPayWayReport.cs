@@ -97,11 +97,11 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             ParameterDiscreteValue para = new ParameterDiscreteValue();
             para.Value = base.CompanyName;
             parameterFieldInfo["Company"].CurrentValues.Add(para);
-            string wh = "";
+            string outstorage = "";
             // When OutStorageSellReport is set, Consumption IDs starting with "C" (stock
             // issue-outs) are left out of the takings.
             if (SysDispositionFCD.OutStorageSellReport)
-            { wh = " and Consumption.ID not like 'C%'"; }
+            { outstorage = " and Consumption.ID not like 'C%'"; }
             // {0} is filled with a fixed clause only, never user text, so the two "?" markers stay
             // first and second. The BaseInfo.NodeType='JS' test in the WHERE clause removes the
             // rows left without a match by the outer join.
@@ -115,7 +115,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
             // The start and end parameters must stay in this order to match the PayDate markers.
-            DataTable rptDt = SQLHelper.ExecuteDataTable(string.Format(cmdText, wh), cmdParams);
+            DataTable rptDt = SQLHelper.ExecuteDataTable(string.Format(cmdText, outstorage), cmdParams);
 
 
             rpt.SetDataSource(rptDt);
