@@ -151,14 +151,10 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             _EHandler(55);
 
-            string endDate=null;
-             DateTime dateTmp=DateTime.Now;
-            DateTime dateT = dateTmp.Date;
             // The window runs from today's midnight to today plus N days. A count of 30 on the 1st
             // of a 31-day month covers expiries from the 1st through the 31st, both days
             // inclusive.
-            DateTime date = dateT.AddDays(Convert.ToInt32(numDay.Value));
-            endDate = date.ToString("yyyy-MM-dd");
+            string endDate = DateTime.Now.Date.AddDays(Convert.ToInt32(numDay.Value)).ToString("yyyy-MM-dd");
             
             // Only batches still holding stock (Count>0) are listed. A stored date of 1753-01-01
             // prints as an empty string, and BaseInfo lookups with no match yield an empty name.

@@ -171,7 +171,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
 
             // The RIGHT and LEFT joins keep guide records that have no matching retail or drug
             // rows, but the RetailDate filter then drops rows where Retail is null.
-            string subHql = @"SELECT   (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code =Retail.UnitCode)) as Unit ,
+            string subSql = @"SELECT   (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code =Retail.UnitCode)) as Unit ,
                                     (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code =MdcRoom.ProductionFactoryCode )) as ProductionFactory ,       
                                      Retail.BarCode,  Retail.[Count],    Retail.InPrice,OutPrice*[Count]*Retail.Discount/100 as  SumPay,
                                        Retail.OutPrice,  Retail.Discount,  Retail.RetailDate,  MdcRoom.Name, 
@@ -182,7 +182,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                 FROM (Consumption RIGHT JOIN (GuideRecord LEFT JOIN Retail ON GuideRecord.ConsumptionID = Retail.ConsumptionID) ON Consumption.ID = GuideRecord.ConsumptionID) LEFT JOIN MdcRoom ON Retail.BarCode = MdcRoom.BarCode
                                 where Retail.RetailDate>=cdate(?) and Retail.RetailDate<cdate(?) {0} order by Retail.RetailDate ,GuideRecord.ConsumptionID";
 
-            string strSql = string.Format(subHql, strCondition);
+            string strSql = string.Format(subSql, strCondition);
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", paramDVStart.Value.ToString()),

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using CalmeVik.BRIMETEC.StatisticalReport.Common;
@@ -155,11 +154,9 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@EndDate", dtEnd.Date.AddDays(1).ToString()),
                 new OleDbParameter("@PriceCode", Convert.ToString(paramDVPriceTypeCode.Value))
             };
-            DataTable dt = SQLHelper.ExecuteDataTable(strSql, sqlParams);
-
             // Data is set after the parameters and print options and before ShowReport renders the
             // viewer.
-            rptDoc.SetDataSource(dt);
+            rptDoc.SetDataSource(SQLHelper.ExecuteDataTable(strSql, sqlParams));
             _completed(75);
 
             base.ShowReport();

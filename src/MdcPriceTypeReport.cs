@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Windows.Forms;
 using CalmeVik.BRIMETEC.StatisticalReport.Common;
 using CrystalDecisions.Shared;
@@ -142,8 +141,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) },
                 new OleDbParameter("@PriceCode", parameterType.Value)
             };
-            DataTable rptDt = SQLHelper.ExecuteDataTable(sql, sqlParams);
-            rpt.SetDataSource(rptDt);
+            rpt.SetDataSource(SQLHelper.ExecuteDataTable(sql, sqlParams));
             completing.Invoke(75);
             base.ShowReport();
             completing.Invoke(100);

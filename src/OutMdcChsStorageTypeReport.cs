@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Windows.Forms;
 using CalmeVik.BRIMETEC.StatisticalReport.Common;
 using CrystalDecisions.Shared;
@@ -158,8 +157,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@StartDate", OleDbType.Date) { Value = dtStartDate.Date },
                 new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
-            DataTable rptDt = SQLHelper.ExecuteDataTable(cmdText, cmdParams);
-            rpt.SetDataSource(rptDt);
+            rpt.SetDataSource(SQLHelper.ExecuteDataTable(cmdText, cmdParams));
             completing.Invoke(75);
             base.ShowReport();
             completing.Invoke(100);

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Windows.Forms;
 using CalmeVik.BRIMETEC.StatisticalReport.Common;
 using CrystalDecisions.Shared;
@@ -165,9 +164,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@StartDate", OleDbType.Date) { Value = dtStartDate.Date },
                 new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
-            DataTable rptDt = SQLHelper.ExecuteDataTable(cmdText, cmdParams);
-
-            rpt.SetDataSource(rptDt);
+            rpt.SetDataSource(SQLHelper.ExecuteDataTable(cmdText, cmdParams));
             completing.Invoke(75);
             // The data source has to be set before ShowReport so the viewer renders the rows
             // fetched above.

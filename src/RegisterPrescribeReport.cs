@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using CalmeVik.BRIMETEC.StatisticalReport.Common;
@@ -136,9 +135,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@StartDate", dtStart.Date.ToString()),
                 new OleDbParameter("@EndDate", dtEnd.Date.AddDays(1).ToString())
             };
-            DataTable dt = SQLHelper.ExecuteDataTable(strSql, sqlParams);
-
-            rptDoc.SetDataSource(dt);
+            rptDoc.SetDataSource(SQLHelper.ExecuteDataTable(strSql, sqlParams));
             _completed(75);
 
             base.ShowReport();

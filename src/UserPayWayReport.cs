@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Windows.Forms;
 using CalmeVik.BRIMETEC.StatisticalReport.Common;
 using CrystalDecisions.Shared;
@@ -115,10 +114,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                 new OleDbParameter("@EndDate", OleDbType.Date) { Value = dtEndDate.Date.AddDays(1) }
             };
             // The start and end parameters must stay in this order to match the PayDate markers.
-            DataTable rptDt = SQLHelper.ExecuteDataTable(string.Format(cmdText, outstorage), cmdParams);
-
-
-            rpt.SetDataSource(rptDt);
+            rpt.SetDataSource(SQLHelper.ExecuteDataTable(string.Format(cmdText, outstorage), cmdParams));
             completing.Invoke(75);
             base.ShowReport();
             completing.Invoke(100);

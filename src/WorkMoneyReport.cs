@@ -157,7 +157,7 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             ParameterDiscreteValue paramDVEnd = subRview.ParameterFieldInfo["EndDate"].CurrentValues[0] as ParameterDiscreteValue;
 
 
-            string subHql = @"SELECT   (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code =GuideRecordTemp.UnitCode)) as Unit ,
+            string strSql = @"SELECT   (select Name from BaseInfo Where (MdsType='X' and NodeType='DW' and Code =GuideRecordTemp.UnitCode)) as Unit ,
                                     (select Name from BaseInfo Where (MdsType='X' and NodeType='SC' and Code =MdcRoom.ProductionFactoryCode )) as ProductionFactory ,       
                                      GuideRecordTemp.BarCode,  GuideRecordTemp.[Count],  WorkMoney,
                                      WorkMoney*[Count] as  WorkedMoney,
@@ -169,7 +169,6 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
                                             (SELECT Retail.BarCode,Retail.RetailDate,[Count],Guider ,GuideRecord.ConsumptionID,UnitCode from GuideRecord,Retail where GuideRecord.ConsumptionID=Retail.ConsumptionID and  Retail.RetailDate>=cdate(?) and Retail.RetailDate<cdate(?)) GuideRecordTemp
                                             where MdcRoom.BarCode=GuideRecordTemp.BarCode and WorkMoney>0 order by GuideRecordTemp.RetailDate ,ConsumptionID";
 
-            string strSql = subHql;
             OleDbParameter[] sqlParams = new OleDbParameter[]
             {
                 new OleDbParameter("@StartDate", paramDVStart.Value.ToString()),
