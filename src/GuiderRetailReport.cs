@@ -105,13 +105,13 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             _completed(30);
 
             //对应报表参数设置的时间控件中的值
-            ParameterValues paramDVtitle = new ParameterValues();
+            ParameterValues titleValues = new ParameterValues();
             ParameterDiscreteValue paramDV = new ParameterDiscreteValue();
             paramDV.Value = strTitle;
-            paramDVtitle.Add(paramDV);
+            titleValues.Add(paramDV);
             _completed(40);
             ParameterField paramField = paramFields["ReportTitle"];
-            paramField.CurrentValues = paramDVtitle;
+            paramField.CurrentValues = titleValues;
 
             ParameterDiscreteValue paramDVStart = new ParameterDiscreteValue();
             // Dates go in as yyyy-MM-dd strings. These same parameter values are read back in the

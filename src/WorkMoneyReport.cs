@@ -105,15 +105,15 @@ namespace CalmeVik.BRIMETEC.StatisticalReport
             _completed(30);
 
             //对应报表参数设置的时间控件中的值
-            ParameterValues paramDVtitle = new ParameterValues();
+            ParameterValues titleValues = new ParameterValues();
             ParameterDiscreteValue paramDV = new ParameterDiscreteValue();
             paramDV.Value = strTitle;
-            paramDVtitle.Add(paramDV);
+            titleValues.Add(paramDV);
             _completed(40);
             ParameterField paramField = paramFields["ReportTitle"];
             // The title is set by replacing CurrentValues with a new collection, not by adding to
             // it.
-            paramField.CurrentValues = paramDVtitle;
+            paramField.CurrentValues = titleValues;
 
             ParameterDiscreteValue paramDVStart = new ParameterDiscreteValue();
             // Stored as yyyy-MM-dd strings because the drill-down handler reads these values back
